@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using DriveProBody.DPBClass;
+using static DriveProBody.DPBClass;
 
 namespace DPSecureApp
 {

@@ -4,11 +4,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using DriveProBody.DPBClass;
+using static DriveProBody.DPBClass;
 using Microsoft.AppCenter.Crashes;
 using Sentry;
 using Application = System.Windows.Application;
-using USBCamera;
+using static DPSecureApp.USBCamera;
 
 namespace DPSecureApp
 {

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using DPSecureApp.BackUpProc;
 using Microsoft.AppCenter.Crashes;
 using Sentry;
-using DriveProBody.DPBClass;
+using static DriveProBody.DPBClass;
 
 namespace DPSecureApp.Pages.DPBTools
 {

@@ -1,4 +1,3 @@
-using DPSecureApp.Lang;
 using DPSecureApp.Resources;
 using System;
 using System.Windows;

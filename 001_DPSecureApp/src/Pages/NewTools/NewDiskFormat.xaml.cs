@@ -4,7 +4,7 @@ using FirstFloor.ModernUI.Windows.Controls;
 using System.Windows.Controls;
 using System.Windows;
 using System.Threading.Tasks;
-using static USBCamera;
+using static DPSecureApp.USBCamera;
 using System;
 using System.Windows.Media;
 using System.Windows.Input;

@@ -1,4 +1,3 @@
-using DPSecureApp.Properties;
 using FirstFloor.ModernUI.Windows.Controls;
 using System;
 using System.Timers;
@@ -10,7 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using DriveProBody;
-using static USBCamera;
+using static DPSecureApp.USBCamera;
 using System.Collections.Generic;
 using Microsoft.AppCenter.Crashes;
 using System.Diagnostics;

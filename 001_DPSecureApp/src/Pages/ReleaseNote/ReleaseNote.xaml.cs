@@ -1,4 +1,4 @@
-using DriveProBody.DPBClass;
+using static DriveProBody.DPBClass;
 using DriveProBody.DPBGlobalVar;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using DriveProBody.DPBClass;
+using static DriveProBody.DPBClass;
 using DriveProBody.DPBGlobalVar;
 using FirstFloor.ModernUI.Windows;
 using FirstFloor.ModernUI.Windows.Controls;

@@ -1,6 +1,5 @@
 using System;
-using DriveProBody.DPBClass;
-using DPSecureApp.Utils;
+using static DriveProBody.DPBClass;
 using System.IO;
 
 

@@ -1,5 +1,4 @@
 using System.Security.Cryptography;
-using DPSecureApp.Utils;
 using System.Windows.Forms;
 
 namespace DPSecureApp.Pages.Status

@@ -14,7 +14,6 @@ using DPSecureApp.Pages.FileManage;
 using System.Windows.Threading;
 using DPSecureApp.BackUpProc;
 using System.Linq;
-using DPSecureApp.HotKeys;
 using System.Resources;
 using System.Data.SQLite;
 using Newtonsoft.Json;

@@ -20,7 +20,6 @@ using AForge;
 using DPSecureApp.Pages.FileManager;
 using FFmpeg.NET;
 using MediaBrush = System.Windows.Media.Brush;
-using DPSecureApp.Pages.Tag;
 using NumSharp;
 using DPSecureApp.Pages.VideoAnalytics.Utility;
 using DPSecureApp.Pages.FileManage;
