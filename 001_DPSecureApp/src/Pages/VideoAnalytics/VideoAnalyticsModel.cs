@@ -5,7 +5,6 @@ using Microsoft.WindowsAPICodePack.Dialogs;
 using Newtonsoft.Json;
 using NumSharp;
 using OpenCvSharp;
-using OpenCvSharp.Blob;
 using OpenCvSharp.Dnn;
 using OpenCvSharp.Extensions;
 using OpenCvSharp.Flann;

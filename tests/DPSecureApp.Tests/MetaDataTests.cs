@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using VelvoVia;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DPSecureApp.Tests
+{
+    public class MetaDataTests
+    {
+        // An MP4 atom: 4-byte big-endian size, 4-byte type, payload.
+        public static byte[] Atom(string type, params byte[][] payload)
+        {
+            byte[] body = payload.SelectMany(p => p).ToArray();
+            byte[] size = BitConverter.GetBytes(body.Length + 8);
+            Array.Reverse(size);
+            return size.Concat(Encoding.ASCII.GetBytes(type)).Concat(body).ToArray();
+        }
+
+        public static byte[] Text(string s) => Encoding.ASCII.GetBytes(s + "\0");
+
+        public static byte[] Gps(float lat, float lon) => BitConverter.GetBytes(lat).Concat(BitConverter.GetBytes(lon)).ToArray();
+
+        public static string WriteMp4(string folder, string name, params byte[][] udtaAtoms)
+        {
+            string path = Path.Combine(folder, name);
+            byte[] file = Atom("ftyp", Text("isom")).Concat(Atom("moov", Atom("mvhd", new byte[16]), Atom("udta", udtaAtoms))).ToArray();
+            File.WriteAllBytes(path, file);
+            return path;
+        }
+
+        private static string NewFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "dps-meta-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        [Fact]
+        public void ParseMetaData_ReadsGpsCategoryOwnerAndSerial()
+        {
+            string path = WriteMp4(NewFolder(), "a.MP4",
+                Atom("VGPS", Gps(25.5f, 121.25f)), Atom("SGPS", Text("SW")), Atom("CATE", Text("Traffic")),
+                Atom("USER", Text("Officer 7")), Atom("SNSN", Text("SN0001")), Atom("FLAG", new byte[] { 10 }));
+
+            GalraBex meta = new GalraBex();
+            meta.ParseMetaData(path);
+
+            Assert.Equal("-" + 25.5f.ToString(), meta.GPSLatitude);
+            Assert.Equal("-" + 121.25f.ToString(), meta.GPSLongitude);
+            Assert.Equal("Traffic", meta.Category);
+            Assert.Equal("Officer 7", meta.AgentID);
+            Assert.Equal("SN0001", meta.SerialNumber);
+            Assert.Equal("A", meta.Flag);
+        }
+
+        [Fact]
+        public void ParseMetaData_MissingUdtaLeavesEverythingEmptyAndClearsTheLastFile()
+        {
+            string folder = NewFolder();
+            GalraBex meta = new GalraBex();
+            meta.ParseMetaData(WriteMp4(folder, "a.MP4", Atom("CATE", Text("Traffic"))));
+            Assert.Equal("Traffic", meta.Category);
+
+            string bare = Path.Combine(folder, "b.MP4");
+            File.WriteAllBytes(bare, Atom("ftyp", Text("isom")).Concat(Atom("moov", Atom("mvhd", new byte[16]))).ToArray());
+            meta.ParseMetaData(bare);
+
+            Assert.Equal(string.Empty, meta.Category);
+            Assert.Equal(string.Empty, meta.GPSLatitude);
+        }
+
+        [Fact]
+        public void ParseMetaData_ZeroSizeAtomEndsTheWalk()
+        {
+            byte[] zero = { 0, 0, 0, 0, (byte)'F', (byte)'R', (byte)'E', (byte)'E' };
+            string path = WriteMp4(NewFolder(), "a.MP4", Atom("USER", Text("Officer 7")), zero, Atom("CATE", Text("Traffic")));
+
+            GalraBex meta = new GalraBex();
+            meta.ParseMetaData(path);
+
+            Assert.Equal("Officer 7", meta.AgentID);
+            Assert.Equal(string.Empty, meta.Category);
+        }
+    }
+}
