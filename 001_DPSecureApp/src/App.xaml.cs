@@ -4,7 +4,7 @@ using DPSecureApp.BackUpProc;
 namespace DPSecureApp
 {
     /// <summary>
-    /// The program's start: the texts that bindings read, the catalogue's tables, then the main window.
+    /// The program's start: the texts that bindings read, the catalogue's tables, the preferences, then the main window.
     /// </summary>
     public partial class App : Application
     {
@@ -12,6 +12,10 @@ namespace DPSecureApp
         {
             Resources["Resources"] = new DPSecureApp.Resources.Resources();
             DatabaseSchema.CreateTables();
+            // The Preference page's options, kept in the registry.
+            var common = new Common.Common_Function();
+            global_var.AutoSyncTime = common.getRegistryValue("AutoSyncTime").ToString() == "1";
+            global_var.UseDefaultPwd = common.getRegistryValue("DefaultPassword").ToString() == "1";
             base.OnStartup(e);
         }
     }

@@ -86,8 +86,8 @@ namespace DPSecureApp
         }
 
         /// <summary>
-        /// Releases only the audio endpoint and the capture device. The timer itself is not
-        /// disposed here.
+        /// Releases the audio endpoint, the recording and the capture device. The timer itself is
+        /// not disposed here.
         /// </summary>
         public void Dispose()
         {
@@ -101,6 +101,8 @@ namespace DPSecureApp
         public void Run()
         {
             string originUUID = USBCamera.selectCamera.CameraUUID;
+            // The host calls Run right after Show, before Loaded has filled the list.
+            if (DeviceCombo.Items.Count == 0) OnLoaded(null, null);
             USBCamera.selectCamera = DeviceCombo.SelectedItem as USBCamera.ComboBoxItem;
             // A different camera means the old audio endpoint and video source have to be released
             // before new ones are opened.
@@ -428,6 +430,10 @@ namespace DPSecureApp
         /// </summary>
         private void ReleaseCamera()
         {
+            // The microphone test's recording ends with the test, which also frees its file.
+            voiceRecorder?.StopRecording();
+            voiceRecorder = null;
+
             if (mmDevice != null)
             {
                 GetPeakTimer.Enabled = false;
