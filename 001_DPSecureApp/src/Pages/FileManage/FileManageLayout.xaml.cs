@@ -58,7 +58,7 @@ namespace DPSecureApp.Pages.FileManage
         private static Boolean isshowgps = true;
         private static Boolean bEditAll = true;
 
-        string selfpath = "/Pages/FileManage.xaml";
+        string selfpath = "/FileManage.xaml";
         public static BackgroundWorker refreshDataListViewBackgroundWorker = new System.ComponentModel.BackgroundWorker();
         DispatcherTimer videoPlayTimer;
         DispatcherTimer stealPlayTimer;
