@@ -24,6 +24,7 @@ namespace DPSecureApp
                 ShowDialog(DPSecureApp.Resources.Resources.strPreference, new Pages.Preference.Preference());
             else if (sender == LanguageLink)
                 ShowLanguageList();
+            // No web version of the program is fetched anywhere, so About shows no update reminder.
             else if (sender == AboutLink)
                 ShowDialog(DPSecureApp.Resources.Resources.strAbout, new Pages.Titlelink.About("", ""));
             else if (sender == RefreshLink)

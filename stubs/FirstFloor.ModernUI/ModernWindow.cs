@@ -1,6 +1,7 @@
 // Stand-in for FirstFloor.ModernUI (not served): ModernWindow, a Window with a row of title links
 // (TitleLinks) at the top above its content. ContentSource shows the page a URI names, loaded as
-// ModernFrame loads it; clicking a title link shows the link's page. Content can also be set directly.
+// ModernFrame loads it; clicking a title link raises TitleLinkClicked and shows the link's page, if it
+// has one. Content can also be set directly.
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -25,6 +26,10 @@ namespace FirstFloor.ModernUI.Windows.Controls
         }
 
         public LinkCollection TitleLinks { get; } = new LinkCollection();
+
+        // Raised with the clicked title link as sender; a link without a Source shows no page, so
+        // the window's own code can act on it (e.g. open a dialog).
+        public event EventHandler TitleLinkClicked;
 
         public Uri ContentSource
         {
@@ -53,7 +58,12 @@ namespace FirstFloor.ModernUI.Windows.Controls
             foreach (Link link in TitleLinks)
             {
                 var button = new LinkButton(link);
-                button.Click += (s, e) => ContentSource = link.Source;
+                button.Click += (s, e) =>
+                {
+                    TitleLinkClicked?.Invoke(link, EventArgs.Empty);
+                    if (link.Source != null)
+                        ContentSource = link.Source;
+                };
                 titleStrip.Children.Add(button);
             }
         }
