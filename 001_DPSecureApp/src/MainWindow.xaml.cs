@@ -21,17 +21,17 @@ namespace DPSecureApp
         private void ModernWindow_TitleLinkClicked(object sender, EventArgs e)
         {
             if (sender == PreferenceLink)
-                ShowDialog(DPSecureApp.Resources.Resources.strPreference, new Pages.Preference.Preference());
+                ShowInDialog(DPSecureApp.Resources.Resources.strPreference, new Pages.Preference.Preference());
             else if (sender == LanguageLink)
                 ShowLanguageList();
             // No web version of the program is fetched anywhere, so About shows no update reminder.
             else if (sender == AboutLink)
-                ShowDialog(DPSecureApp.Resources.Resources.strAbout, new Pages.Titlelink.About("", ""));
+                ShowInDialog(DPSecureApp.Resources.Resources.strAbout, new Pages.Titlelink.About("", ""));
             else if (sender == RefreshLink)
                 RefreshCameras();
         }
 
-        private void ShowDialog(string title, object content)
+        private void ShowInDialog(string title, object content)
         {
             var dialog = new ModernDialog
             {
