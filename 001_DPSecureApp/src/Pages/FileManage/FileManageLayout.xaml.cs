@@ -90,7 +90,6 @@ namespace DPSecureApp.Pages.FileManage
         private GPSInfo gpsInfo;
         private DatabaseStructure DB = new DatabaseStructure();
         private bool isWebBrowserLoaded = false;
-        private HTMLDocumentEvents2_Event iEvent;
 
         private LibVLC _libVLC;
         private LibVLCSharp.Shared.MediaPlayer _mediaPlayer;

@@ -1,0 +1,78 @@
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using FirstFloor.ModernUI.Windows.Controls;
+using DPSecureApp.Pages.FileManager;
+
+namespace DPSecureApp.Pages.FileManage
+{
+    /// <summary>
+    /// The category list of the owner / category settings: add a name or rename the selected one
+    /// through DialogCategory, which writes the table, the DATA rows and this list.
+    /// </summary>
+    public partial class AddCategory : UserControl
+    {
+        public AddCategory()
+        {
+            InitializeComponent();
+            // The list holds the table's names, without the leading empty value of getCategory.
+            foreach (string item in DatabaseMethod.getCategory().Skip(1))
+            {
+                allCategory.Items.Add(item);
+            }
+        }
+
+        private void AddBtn_Click(object sender, RoutedEventArgs e)
+        {
+            ShowDialogCategory(true, DPSecureApp.Resources.Resources.strAddCategory);
+        }
+
+        private void ModifyBtn_Click(object sender, RoutedEventArgs e)
+        {
+            if (allCategory.SelectedIndex < 0)
+            {
+                return;
+            }
+            ShowDialogCategory(false, DPSecureApp.Resources.Resources.strModify);
+        }
+
+        /// <summary>
+        /// The dialog stays open while DialogCategory.OkButton_Click shows a warning (it returns false).
+        /// </summary>
+        private void ShowDialogCategory(bool isAdd, string title)
+        {
+            DialogCategory content = new DialogCategory();
+            if (!isAdd)
+            {
+                content.EditName.Text = allCategory.SelectedItem.ToString();
+            }
+            ModernDialog dialog = new ModernDialog
+            {
+                Title = title,
+                Content = content,
+                SizeToContent = SizeToContent.WidthAndHeight
+            };
+            Button okButton = new Button
+            {
+                Content = DPSecureApp.Resources.Resources.strConfirm,
+                Style = new Style(typeof(Button), FindResource("PawButton") as Style)
+            };
+            Button cancelButton = new Button
+            {
+                Content = DPSecureApp.Resources.Resources.strCancel,
+                Style = new Style(typeof(Button), FindResource("PawButton") as Style)
+            };
+            okButton.Click += (ss, ee) =>
+            {
+                if (content.OkButton_Click(isAdd, allCategory))
+                {
+                    dialog.Close();
+                }
+            };
+            cancelButton.Click += (ss, ee) => { dialog.Close(); };
+            dialog.Buttons = new Button[] { okButton, cancelButton };
+            dialog.Owner = Window.GetWindow(this);
+            dialog.ShowDialog();
+        }
+    }
+}

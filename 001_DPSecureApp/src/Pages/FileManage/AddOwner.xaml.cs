@@ -1,0 +1,78 @@
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using FirstFloor.ModernUI.Windows.Controls;
+using DPSecureApp.Pages.FileManager;
+
+namespace DPSecureApp.Pages.FileManage
+{
+    /// <summary>
+    /// The owner list of the owner / category settings: add a name or rename the selected one
+    /// through DialogOwner, which writes the table, the DATA rows and this list.
+    /// </summary>
+    public partial class AddOwner : UserControl
+    {
+        public AddOwner()
+        {
+            InitializeComponent();
+            // The list holds the table's names, without the leading empty value of getOwner.
+            foreach (string item in DatabaseMethod.getOwner().Skip(1))
+            {
+                allOwner.Items.Add(item);
+            }
+        }
+
+        private void AddBtn_Click(object sender, RoutedEventArgs e)
+        {
+            ShowDialogOwner(true, DPSecureApp.Resources.Resources.strAddOwner);
+        }
+
+        private void ModifyBtn_Click(object sender, RoutedEventArgs e)
+        {
+            if (allOwner.SelectedIndex < 0)
+            {
+                return;
+            }
+            ShowDialogOwner(false, DPSecureApp.Resources.Resources.strModify);
+        }
+
+        /// <summary>
+        /// The dialog stays open while DialogOwner.OkButton_Click shows a warning (it returns false).
+        /// </summary>
+        private void ShowDialogOwner(bool isAdd, string title)
+        {
+            DialogOwner content = new DialogOwner();
+            if (!isAdd)
+            {
+                content.EditName.Text = allOwner.SelectedItem.ToString();
+            }
+            ModernDialog dialog = new ModernDialog
+            {
+                Title = title,
+                Content = content,
+                SizeToContent = SizeToContent.WidthAndHeight
+            };
+            Button okButton = new Button
+            {
+                Content = DPSecureApp.Resources.Resources.strConfirm,
+                Style = new Style(typeof(Button), FindResource("PawButton") as Style)
+            };
+            Button cancelButton = new Button
+            {
+                Content = DPSecureApp.Resources.Resources.strCancel,
+                Style = new Style(typeof(Button), FindResource("PawButton") as Style)
+            };
+            okButton.Click += (ss, ee) =>
+            {
+                if (content.OkButton_Click(isAdd, allOwner))
+                {
+                    dialog.Close();
+                }
+            };
+            cancelButton.Click += (ss, ee) => { dialog.Close(); };
+            dialog.Buttons = new Button[] { okButton, cancelButton };
+            dialog.Owner = Window.GetWindow(this);
+            dialog.ShowDialog();
+        }
+    }
+}
