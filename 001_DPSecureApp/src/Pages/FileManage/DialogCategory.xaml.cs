@@ -23,8 +23,8 @@ namespace DPSecureApp.Pages.FileManage
         /// </summary>
         private DatabaseStructure DB = new DatabaseStructure();
         /// <summary>
-        /// Once it is false, nothing shown sets it back to true, so addItem then adds nothing yet
-        /// still returns true.
+        /// False while the name holds a character not allowed in file names; addItem then adds
+        /// nothing yet still returns true.
         /// </summary>
         private bool isCategoryNameValid = true;
         public DialogCategory()
@@ -226,14 +226,19 @@ namespace DPSecureApp.Pages.FileManage
         }
         private void TextBox_TextChanged(object sender, RoutedEventArgs e)
         {
-            // Marks the characters that are not allowed in file names; the red border stays after
-            // the text is corrected.
+            // Marks the characters that are not allowed in file names until the text is
+            // corrected.
             Regex reg = new Regex("[\\\\/:*?\"<>|]");
 
             if (reg.IsMatch(CateBox.Text))
             {
                 CateBox.BorderBrush = Brushes.Red;
                 isCategoryNameValid = false;
+            }
+            else
+            {
+                CateBox.ClearValue(BorderBrushProperty);
+                isCategoryNameValid = true;
             }
         }
     }

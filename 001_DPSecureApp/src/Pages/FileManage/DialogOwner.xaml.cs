@@ -16,8 +16,8 @@ namespace DPSecureApp.Pages.FileManage
         /// </summary>
         DPSecureApp.BackUpProc.DatabaseStructure DB = new DPSecureApp.BackUpProc.DatabaseStructure();
         /// <summary>
-        /// Starts true and is only ever set to false by TextBox_TextChanged; nothing shown sets it
-        /// back, so one bad character blocks every later add from this dialog instance.
+        /// Set by TextBox_TextChanged: false while the name holds a character not allowed in file
+        /// names, which blocks the add.
         /// </summary>
         bool isOwnerNameValid = true;
 
@@ -271,6 +271,11 @@ namespace DPSecureApp.Pages.FileManage
             {
                 OwnerBox.BorderBrush = Brushes.Red;
                 isOwnerNameValid = false;
+            }
+            else
+            {
+                OwnerBox.ClearValue(BorderBrushProperty);
+                isOwnerNameValid = true;
             }
         }
     }

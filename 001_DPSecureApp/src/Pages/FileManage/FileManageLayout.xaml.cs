@@ -166,7 +166,6 @@ namespace DPSecureApp.Pages.FileManage
                 Source = vlcPlayer.MediaPlayer
             };
             videoVolumeSlider.SetBinding(Slider.ValueProperty, binding);
-            vlcPlayer.MouseDoubleClick += vlcDoubleClick;
             vlcPlayer.Visibility = Visibility.Hidden;
             vlcPlayer.MediaPlayer.Volume = 100;
         }
@@ -222,6 +221,11 @@ namespace DPSecureApp.Pages.FileManage
                 // Runs only once, because the date pickers keep their language and watermark text
                 // across later loads.
                 InitializeDatePicker();
+                // The header filters list the empty value and the names of the owner and category
+                // tables (as getOwner / getCategory give them), and the file types.
+                DPSecureApp.global_var.totalCategoryQueryItemList = DatabaseMethod.getCategory().Select(name => new ComboBoxQueryItem { ItemName = name }).ToList();
+                DPSecureApp.global_var.totalOwnerQueryItemList = DatabaseMethod.getOwner().Select(name => new ComboBoxQueryItem { ItemName = name }).ToList();
+                DPSecureApp.global_var.totalFileTypeQueryItemList = new List<string> { "MOV", "JPG", "MP4", "AVI", "WAV" }.Select(name => new ComboBoxQueryItem { ItemName = name }).ToList();
                 
                 isFirstLoadUserControl = false;
             }
@@ -1466,6 +1470,7 @@ namespace DPSecureApp.Pages.FileManage
                 videoPlayTimer.Stop();
                 vlcPlayer.MediaPlayer.Stop();
                 EditPanel.Visibility = Visibility.Hidden;
+                DG.IsEnabled = true;
             }
         }
 
@@ -1632,7 +1637,7 @@ namespace DPSecureApp.Pages.FileManage
             {
                 // Dragging seeks only while the pointer is inside the bar.
                 // SetProgressBarValueByMousePosition also clamps the value.
-                if (e.GetPosition(videoTimeProgressBar).X >= 0 && e.GetPosition(videoTimeProgressBar).X <= videoTimeProgressBar.Width)
+                if (e.GetPosition(videoTimeProgressBar).X >= 0 && e.GetPosition(videoTimeProgressBar).X <= videoTimeProgressBar.ActualWidth)
                 {
                     SetProgressBarValueByMousePosition(e);
                     setPositionWithPlayProgress();
@@ -2224,7 +2229,7 @@ namespace DPSecureApp.Pages.FileManage
                         Content = DT,
                         SizeToContent = SizeToContent.WidthAndHeight
                     };
-                    Button buttonErrorOK = new Button() { Content = this.FindResource("strOK") };
+                    Button buttonErrorOK = new Button() { Content = DPSecureApp.Resources.Resources.strOK };
                     dialogError.Buttons = new Button[] { buttonErrorOK };
                     buttonErrorOK.Click += (ss, ee) => { dialogError.Close(); };
                     dialogError.Owner = Window.GetWindow(this);
@@ -2480,8 +2485,8 @@ namespace DPSecureApp.Pages.FileManage
 
                     // POINT 不再拿螢幕的座標，而是拿經緯度
                     string[] mapMousePos = jObject["Value"].ToString().Split(',');
-                    double mapMousePosX = Convert.ToDouble(mapMousePos[0]);
-                    double mapMousePosY = Convert.ToDouble(mapMousePos[1]);
+                    double mapMousePosX = Convert.ToDouble(mapMousePos[0], System.Globalization.CultureInfo.InvariantCulture);
+                    double mapMousePosY = Convert.ToDouble(mapMousePos[1], System.Globalization.CultureInfo.InvariantCulture);
                     Console.WriteLine("mapMousePosX = {0}, mapMousePosY = {1}", mapMousePosX, mapMousePosY);
                     // Picks the route point nearest the click within 0.1 km. Playback seeks on the
                     // assumption of one GPS point per second. For example, index 30 in a 120 000
