@@ -196,9 +196,7 @@ namespace DPSecureApp
                 VideoSettingsEvents.RaiseVideoSettingsEnabledChanged(true);
             }
 
-            // Index 0 is never stored, so selecting the first device leaves global_var.selectIndex
-            // at its previous value.
-            if (DeviceCombo.SelectedIndex > 0)
+            if (DeviceCombo.SelectedIndex >= 0)
             {
                 global_var.selectIndex = DeviceCombo.SelectedIndex;
             }

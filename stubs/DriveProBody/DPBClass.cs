@@ -40,7 +40,7 @@ namespace DriveProBody
         public enum BUFFERLENGTH { SEC30, SEC60, SEC90, SEC120 }
         public enum VIDEOLENGTH { MIN3, MIN5, MIN10, MIN20 }
         public enum FILEFORMAT { MP4, MOV }
-        public enum VOICE_SAMPLERATE { SR8K, SR16K, SR32K, SR48K }
+        public enum VOICE_SAMPLERATE { SR22050, SR24000, SR32000, SR44100, SR48000 }
         public enum IRSWITCH { OFF, ON, AUTO }
         public enum LIGHTFREQ { HZ50, HZ60 }
         public enum DATEFORMAT { YMD, MDY, DMY }

@@ -142,7 +142,7 @@ namespace DPSecureApp.Pages.NewSettings
 
             //是否鎖定裝置，false=鎖
             IsEnabled = camera.diskStatus;
-            Settings settings = camera.settings;
+            DriveProBody.Settings settings = camera.settings;
 
             //全部更改
             DeviceSnapShot_WIFI.SelectedIndex = settings.VOICE_RECORDING;
@@ -613,7 +613,7 @@ namespace DPSecureApp.Pages.NewSettings
             }
             catch (Exception ex)
             {
-                var errorMessage = $"Set DeviceIR Exception\n{ex.Message}";
+                var errorMessage = $"Set DeviceGPS Exception\n{ex.Message}";
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, attachments: Microsoft.AppCenter.Crashes.ErrorAttachmentLog.AttachmentWithText(errorMessage, "Info.txt"));
 
                 SentrySdk.CaptureMessage(ex.Message, configureScope: (configureScope) =>
@@ -647,7 +647,7 @@ namespace DPSecureApp.Pages.NewSettings
             }
             catch (Exception ex)
             {
-                var errorMessage = $"Set DeviceIR Exception\n{ex.Message}";
+                var errorMessage = $"Set DeviceBlueTooth Exception\n{ex.Message}";
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, attachments: Microsoft.AppCenter.Crashes.ErrorAttachmentLog.AttachmentWithText(errorMessage, "Info.txt"));
 
                 SentrySdk.CaptureMessage(ex.Message, configureScope: (configureScope) =>
@@ -684,7 +684,7 @@ namespace DPSecureApp.Pages.NewSettings
             }
             catch (Exception ex)
             {
-                var errorMessage = $"Set DeviceIR Exception\n{ex.Message}";
+                var errorMessage = $"Set DeviceLightFreq Exception\n{ex.Message}";
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, attachments: Microsoft.AppCenter.Crashes.ErrorAttachmentLog.AttachmentWithText(errorMessage, "Info.txt"));
 
                 SentrySdk.CaptureMessage(ex.Message, configureScope: (configureScope) =>

@@ -71,7 +71,7 @@ namespace DPSecureApp.Pages.NewSettings
             // The whole page is disabled when the camera's disk status is false.
             this.IsEnabled = camera.diskStatus;
 
-            Settings x = camera.settings;
+            DriveProBody.Settings x = camera.settings;
 
             VideoStamp.SelectedIndex = x.VIDEOSTAMP;
             DeviceTimeFormat.SelectedIndex = x.TIMEFORMAT;

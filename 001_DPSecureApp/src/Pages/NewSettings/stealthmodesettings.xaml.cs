@@ -70,7 +70,7 @@ namespace DPSecureApp.Pages.NewSettings
             // stays empty.
             if (USBCamera.selectCamera.dpbInfo != null)
             {
-                Settings settings = USBCamera.selectCamera.dpbInfo.camera.settings;
+                DriveProBody.Settings settings = USBCamera.selectCamera.dpbInfo.camera.settings;
 
                 // Each setting value is used directly as the combo index, so 0 selects Disable and
                 // 1 selects Enable, and -1 leaves the box empty to mark the option as unsupported.
