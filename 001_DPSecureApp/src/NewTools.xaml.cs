@@ -191,6 +191,7 @@ namespace DPSecureApp
             if (DeviceCombo.SelectedIndex < 0)
                 return;
             USBCamera.selectCamera = DeviceCombo.SelectedItem as USBCamera.ComboBoxItem;
+            global_var.selectIndex = DeviceCombo.SelectedIndex;
             var dpbInfo = USBCamera.selectCamera.dpbInfo;
 
             // HiddenUI also disables DeviceCombo, which blocks another selection while the index
@@ -232,9 +233,9 @@ namespace DPSecureApp
                     DPSecureApp.BackUpProc.BackupProcStatus status = device.Status;
                     switch (status)
                     {
-                        case DPSecureApp.BackUpProc.BackupProcStatus.BackUpProc_Busy:
-                        case DPSecureApp.BackUpProc.BackupProcStatus.BackUpProc_Reconnect:
-                        case DPSecureApp.BackUpProc.BackupProcStatus.BackUpProc_CheckStaute:
+                        case DPSecureApp.BackUpProc.BackupProcStatus.BackUpProc_DoWork:
+                        case DPSecureApp.BackUpProc.BackupProcStatus.BackUpProc_Wait:
+                        case DPSecureApp.BackUpProc.BackupProcStatus.BackUpProc_WaitStop:
                             {
                                 // The stop-backup panel is shown from here, while the -1 result
                                 // below makes RefreshUI leave the tools hidden.
@@ -525,8 +526,8 @@ namespace DPSecureApp
         }
 
         /// <summary>
-        /// Polls the selected camera's backup status every 500 ms while the status is Busy,
-        /// Reconnect or CheckStaute. It returns on any other status or once cts is cancelled. The
+        /// Polls the selected camera's backup status every 500 ms while the status is DoWork,
+        /// Wait or WaitStop. It returns on any other status or once cts is cancelled. The
         /// camera is read once at the start, so a later change of selection does not change which
         /// uuid is polled.
         /// </summary>
@@ -545,9 +546,9 @@ namespace DPSecureApp
                     DPSecureApp.BackUpProc.BackupProcStatus status = device.Status;
                     switch (status)
                     {
-                        case DPSecureApp.BackUpProc.BackupProcStatus.BackUpProc_Busy:
-                        case DPSecureApp.BackUpProc.BackupProcStatus.BackUpProc_Reconnect:
-                        case DPSecureApp.BackUpProc.BackupProcStatus.BackUpProc_CheckStaute:
+                        case DPSecureApp.BackUpProc.BackupProcStatus.BackUpProc_DoWork:
+                        case DPSecureApp.BackUpProc.BackupProcStatus.BackUpProc_Wait:
+                        case DPSecureApp.BackUpProc.BackupProcStatus.BackUpProc_WaitStop:
                             {
                                 await Task.Delay(500);
                                 continue;

@@ -102,17 +102,5 @@ namespace DriveProBody
             }
             return false;
         }
-
-        /// <summary>
-        /// Firmware zip name for a model: "&lt;model&gt;.zip" for every model in Constants.dicProductName.
-        /// The zip holds an entry "version.txt" with the firmware version (see UpgradeFirmwareZip).
-        /// </summary>
-        public static bool TryGetDeviceFWZipFileName(string model, ref string zipName)
-        {
-            if (model == null || !Constants.dicProductName.ContainsKey(model))
-                return false;
-            zipName = model + ".zip";
-            return true;
-        }
     }
 }

@@ -18,6 +18,7 @@ using System.Windows.Input;
 using System.Linq;
 using static DriveProBody.DPBClass;
 using DPSecureApp.Pages.NewSettings;
+using static DPSecureApp.FirmwareManager;
 
 namespace DPSecureApp.Pages.NewTools
 {
