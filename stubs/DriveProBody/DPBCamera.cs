@@ -110,7 +110,8 @@ namespace DriveProBody
 
             public bool islock => password != "";
 
-            public bool passwordRemovable => islock;
+            /// <summary>The camera has the password feature (key passwordRemovable, 1 unless set to 0).</summary>
+            public bool passwordRemovable => ReadInt("passwordRemovable", 1) == 1;
 
             /// <summary>The storage is shown: it exists, the camera is not a webcam, and it has no password or was unlocked.</summary>
             public bool diskStatus
