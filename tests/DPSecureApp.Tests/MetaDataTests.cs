@@ -21,6 +21,10 @@ namespace DPSecureApp.Tests
             return size.Concat(Encoding.ASCII.GetBytes(type)).Concat(body).ToArray();
         }
 
+        // A udta field: the camera's fields carry a 4-byte text header (length, language) before
+        // the value, which GalraBex skips.
+        public static byte[] Field(string type, byte[] value) => Atom(type, new byte[4], value);
+
         public static byte[] Text(string s) => Encoding.ASCII.GetBytes(s + "\0");
 
         public static byte[] Gps(float lat, float lon) => BitConverter.GetBytes(lat).Concat(BitConverter.GetBytes(lon)).ToArray();
@@ -28,7 +32,7 @@ namespace DPSecureApp.Tests
         public static string WriteMp4(string folder, string name, params byte[][] udtaAtoms)
         {
             string path = Path.Combine(folder, name);
-            byte[] file = Atom("ftyp", Text("isom")).Concat(Atom("moov", Atom("mvhd", new byte[16]), Atom("udta", udtaAtoms))).ToArray();
+            byte[] file = Atom("ftyp", Text("isom")).Concat(Atom("moov", Atom("mvhd", new byte[16]), Atom("udta", udtaAtoms))).Concat(Atom("free", new byte[8])).ToArray();
             File.WriteAllBytes(path, file);
             return path;
         }
@@ -44,8 +48,8 @@ namespace DPSecureApp.Tests
         public void ParseMetaData_ReadsGpsCategoryOwnerAndSerial()
         {
             string path = WriteMp4(NewFolder(), "a.MP4",
-                Atom("VGPS", Gps(25.5f, 121.25f)), Atom("SGPS", Text("SW")), Atom("CATE", Text("Traffic")),
-                Atom("USER", Text("Officer 7")), Atom("SNSN", Text("SN0001")), Atom("FLAG", new byte[] { 10 }));
+                Field("VGPS", Gps(25.5f, 121.25f)), Field("SGPS", Text("SW")), Field("CATE", Text("Traffic")),
+                Field("USER", Text("Officer 7")), Field("SNSN", Text("SN0001")), Field("FLAG", new byte[] { 10 }));
 
             GalraBex meta = new GalraBex();
             meta.ParseMetaData(path);
@@ -63,7 +67,7 @@ namespace DPSecureApp.Tests
         {
             string folder = NewFolder();
             GalraBex meta = new GalraBex();
-            meta.ParseMetaData(WriteMp4(folder, "a.MP4", Atom("CATE", Text("Traffic"))));
+            meta.ParseMetaData(WriteMp4(folder, "a.MP4", Field("CATE", Text("Traffic"))));
             Assert.Equal("Traffic", meta.Category);
 
             string bare = Path.Combine(folder, "b.MP4");
@@ -78,7 +82,7 @@ namespace DPSecureApp.Tests
         public void ParseMetaData_ZeroSizeAtomEndsTheWalk()
         {
             byte[] zero = { 0, 0, 0, 0, (byte)'F', (byte)'R', (byte)'E', (byte)'E' };
-            string path = WriteMp4(NewFolder(), "a.MP4", Atom("USER", Text("Officer 7")), zero, Atom("CATE", Text("Traffic")));
+            string path = WriteMp4(NewFolder(), "a.MP4", Field("USER", Text("Officer 7")), zero, Field("CATE", Text("Traffic")));
 
             GalraBex meta = new GalraBex();
             meta.ParseMetaData(path);
