@@ -130,10 +130,10 @@ namespace DPSecureApp.Tests
             Directory.CreateDirectory(folder);
             try
             {
+                byte[] track = new[] { MetaDataTests.Gps(10000, 10000), MetaDataTests.Gps(25.5f, 121.25f),
+                    MetaDataTests.Gps(25.75f, 121.5f), MetaDataTests.Gps(10000, 10000), MetaDataTests.Gps(26f, 122f) }.SelectMany(p => p).ToArray();
                 string path = MetaDataTests.WriteMp4(folder, "track.MP4",
-                    MetaDataTests.Atom("VGPS", MetaDataTests.Gps(10000, 10000), MetaDataTests.Gps(25.5f, 121.25f),
-                        MetaDataTests.Gps(25.75f, 121.5f), MetaDataTests.Gps(10000, 10000), MetaDataTests.Gps(26f, 122f)),
-                    MetaDataTests.Atom("SGPS", MetaDataTests.Text("SW")));
+                    MetaDataTests.Field("VGPS", track), MetaDataTests.Field("SGPS", MetaDataTests.Text("SW")));
                 GPS.GPSInfo info = new GPS.GPS(new VideoInfoTable { URL = path }).gpsInfo;
                 Assert.Equal(new List<int> { 1, 4 }, info.Segments);
                 Assert.Equal(new List<double> { -10000, -25.5, -25.75, -10000, -26 }, info.latitude);
@@ -141,7 +141,7 @@ namespace DPSecureApp.Tests
                 Assert.True(GPS.GPS.isEqualAbs10K(info.latitude[3]));
 
                 // No hemisphere, no track (as GalraBex); no udta, no track.
-                string noHemisphere = MetaDataTests.WriteMp4(folder, "nohemi.MP4", MetaDataTests.Atom("VGPS", MetaDataTests.Gps(25.5f, 121.25f)));
+                string noHemisphere = MetaDataTests.WriteMp4(folder, "nohemi.MP4", MetaDataTests.Field("VGPS", MetaDataTests.Gps(25.5f, 121.25f)));
                 Assert.Empty(new GPS.GPS(new VideoInfoTable { URL = noHemisphere }).gpsInfo.latitude);
                 Assert.Empty(new GPS.GPS(new VideoInfoTable { URL = Path.Combine(folder, "missing.MP4") }).gpsInfo.Segments);
             }

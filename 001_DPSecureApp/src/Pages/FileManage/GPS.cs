@@ -62,13 +62,16 @@ namespace GPS
                             location += headerSize;
                             continue;
                         }
+                        // A field's value follows a 4-byte text header, which GalraBex skips too.
                         if (group == "udta" && type == "VGPS")
                         {
-                            vgps = br.ReadBytes((int)size - headerSize);
+                            fs.Seek(4, SeekOrigin.Current);
+                            vgps = br.ReadBytes((int)size - headerSize - 4);
                         }
                         else if (group == "udta" && type == "SGPS")
                         {
-                            sgps = Encoding.ASCII.GetString(br.ReadBytes((int)size - headerSize)).Split('\0')[0];
+                            fs.Seek(4, SeekOrigin.Current);
+                            sgps = Encoding.ASCII.GetString(br.ReadBytes((int)size - headerSize - 4)).Split('\0')[0];
                         }
                         location += size;
                     }
