@@ -40,7 +40,7 @@ namespace DriveProBody
         public enum BUFFERLENGTH { SEC30, SEC60, SEC90, SEC120 }
         public enum VIDEOLENGTH { MIN3, MIN5, MIN10, MIN20 }
         public enum FILEFORMAT { MP4, MOV }
-        public enum VOICE_SAMPLERATE { SR8K, SR16K, SR32K, SR48K }
+        public enum VOICE_SAMPLERATE { SR22050, SR24000, SR32000, SR44100, SR48000 }
         public enum IRSWITCH { OFF, ON, AUTO }
         public enum LIGHTFREQ { HZ50, HZ60 }
         public enum DATEFORMAT { YMD, MDY, DMY }
@@ -101,18 +101,6 @@ namespace DriveProBody
                 return true;
             }
             return false;
-        }
-
-        /// <summary>
-        /// Firmware zip name for a model: "&lt;model&gt;.zip" for every model in Constants.dicProductName.
-        /// The zip holds an entry "version.txt" with the firmware version (see UpgradeFirmwareZip).
-        /// </summary>
-        public static bool TryGetDeviceFWZipFileName(string model, ref string zipName)
-        {
-            if (model == null || !Constants.dicProductName.ContainsKey(model))
-                return false;
-            zipName = model + ".zip";
-            return true;
         }
     }
 }
