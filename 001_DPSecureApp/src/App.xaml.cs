@@ -13,7 +13,7 @@ namespace DPSecureApp
             Resources["Resources"] = new DPSecureApp.Resources.Resources();
             DatabaseSchema.CreateTables();
             // The Preference page's options, kept in the registry.
-            var common = new Common.Common_Function();
+            var common = new Pages.Preference.Common.Common_Function();
             global_var.AutoSyncTime = common.getRegistryValue("AutoSyncTime").ToString() == "1";
             global_var.UseDefaultPwd = common.getRegistryValue("DefaultPassword").ToString() == "1";
             base.OnStartup(e);

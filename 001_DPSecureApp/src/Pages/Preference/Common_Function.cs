@@ -1,9 +1,11 @@
 using Microsoft.Win32;
 
-namespace DPSecureApp.Common
+namespace DPSecureApp.Pages.Preference.Common
 {
     /// <summary>
     /// The program's own settings in the registry, under HKEY_CURRENT_USER\Software\DPSecureApp.
+    /// (A namespace of the Preference page's own: a DPSecureApp.Common would hide the Common class
+    /// that Smart Detection imports.)
     /// </summary>
     public class Common_Function
     {
