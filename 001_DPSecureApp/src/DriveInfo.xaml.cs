@@ -5,7 +5,6 @@ using DPSecureApp.Pages.Status;
 using Microsoft.AppCenter.Crashes;
 using Sentry;
 using FirstFloor.ModernUI.Windows.Controls;
-using GetDriveInfo;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -34,7 +33,6 @@ namespace DPSecureApp
         /// dvcSN. Until DriveSNInfo has been given a non-empty value, those lookups match no
         /// camera, or only one whose uuid is empty, so most buttons do nothing.
         /// </summary>
-        private DrvInfo getDrvInfo = new DrvInfo();                                             // 取得 Drive 資訊
         private string dvcSN = "";                                                              // 儲存 Device UID
         private string dvcFWVer = "";
         private string dvcDeviceName = "";                                                      // 儲存 Device 名稱
@@ -49,7 +47,7 @@ namespace DPSecureApp
         private WebCamDialog webcamDialog = new WebCamDialog();
 
         private string lastBackupDate = "";
-        private readonly static string DB_Name = "data.db";
+        private static string DB_Name => global_var.DB_Name;
         /// <summary>
         /// This field is static, so every DriveInfo instance shares it. Each database method
         /// assigns a fresh DatabaseStructure to it before use, so no instance relies on a

@@ -57,7 +57,7 @@ namespace DPSecureApp.BackUpProc
         private const string TRANSCEND_AUDIO_FOLDER = "AUDIO";
         private const string TRANSCEND_EMR_FOLDER = "EVENT";
         private const string TRANSCEND_TIMELAPSE_FOLDER = "TIMELAPSE";
-        public const string DB_FILE_NAME = "data.db";
+        public static string DB_FILE_NAME => global_var.DB_Name;
 
         #endregion Const
 
@@ -523,6 +523,14 @@ namespace DPSecureApp.BackUpProc
             BackUp_DeviceInfo DeviceInfo;
             if (macAddressToDeviceInfo.TryGetValue(macAddress, out DeviceInfo))
             {
+                // A stop during the last file is seen by no later file: it ends here as Stop,
+                // since WaitStop would ignore Cmplt.
+                if (DeviceInfo.cancellationTokenSource.IsCancellationRequested)
+                {
+                    DeviceInfo.Status = BackupProcStatus.BackUpProc_Stop;
+                    DeviceInfo.ThreadPoolStatus = BackupThreadPoolStatus.BackupThreadStop;
+                    return BackupThreadPoolStatus.BackupThreadStop;
+                }
                 DeviceInfo.Status = BackupProcStatus.BackUpProc_Cmplt;
                 DeviceInfo.ThreadPoolStatus = BackupThreadPoolStatus.BackupThreadCmplete;
 

@@ -19,7 +19,7 @@ namespace DPSecureApp.BackUpProc
     {
         public DatabaseStructure()
         {
-            CreateSQLiteDatabase("data.db");
+            CreateSQLiteDatabase(global_var.DB_Name);
         }
 
         public DatabaseStructure(String Database)

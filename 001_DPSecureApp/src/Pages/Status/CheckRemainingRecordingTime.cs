@@ -27,7 +27,7 @@ namespace DPSecureApp.Pages.Status
 
             try
             {
-                DriveInfo usbDrive = new DriveInfo(dpb.diskletter);
+                System.IO.DriveInfo usbDrive = new System.IO.DriveInfo(dpb.diskletter);
 
                 long availableFreeSpace = usbDrive.AvailableFreeSpace;
                 // Whole megabytes: the shift drops the remainder, so 1,610,612,736 bytes gives
