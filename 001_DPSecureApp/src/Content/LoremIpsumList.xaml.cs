@@ -265,7 +265,7 @@ namespace DPSecureApp.Content
             // Navigation through the cover buttons only proceeds if the user confirms stopping
             // video analysis; otherwise the current page stays selected.
             bool haveStopAnalyzeVideo =
-                new VideoAnalyticsPanel().ShowStopVideoAnalyticDialog();
+                ((VideoAnalyticsPanel)VideoAnalyticsPanel.StopVideoAnalyze.Target).ShowStopVideoAnalyticDialog();
 
             if (!haveStopAnalyzeVideo)
                 return;
