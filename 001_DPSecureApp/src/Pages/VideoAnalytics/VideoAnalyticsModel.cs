@@ -178,6 +178,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
                     {
                         cnt++;
                         yield return null;
+                        continue;
                     }
                     Mat copyFrame = frame.Clone();
                     // The caller owns the cloned Frame and must dispose it.
@@ -392,7 +393,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
                     // The weights sum to 1, so flat areas keep their brightness while edges are
                     // boosted.
                     float[] sharpen5 = { 0, -1, 0, -1, 5, -1, 0, -1, 0 };
-                    var kernel_5 = new Mat(3, 3, MatType.CV_32FC1, sharpen5);
+                    var kernel_5 = Mat.FromPixelData(3, 3, MatType.CV_32FC1, sharpen5);
                     Cv2.Filter2D(dst_mat, sharpenDst, dst_mat.Type(), kernel_5, new OpenCvSharp.Point(0, 0));
                     OCRresult = GetPPOCRresult(sharpenDst);
                 }
