@@ -2229,7 +2229,7 @@ namespace DPSecureApp.Pages.FileManage
                         Content = DT,
                         SizeToContent = SizeToContent.WidthAndHeight
                     };
-                    Button buttonErrorOK = new Button() { Content = DPSecureApp.Resources.Resources.strOK };
+                    Button buttonErrorOK = new Button() { Content = this.FindResource("strOK") };
                     dialogError.Buttons = new Button[] { buttonErrorOK };
                     buttonErrorOK.Click += (ss, ee) => { dialogError.Close(); };
                     dialogError.Owner = Window.GetWindow(this);
@@ -2485,8 +2485,8 @@ namespace DPSecureApp.Pages.FileManage
 
                     // POINT 不再拿螢幕的座標，而是拿經緯度
                     string[] mapMousePos = jObject["Value"].ToString().Split(',');
-                    double mapMousePosX = Convert.ToDouble(mapMousePos[0], System.Globalization.CultureInfo.InvariantCulture);
-                    double mapMousePosY = Convert.ToDouble(mapMousePos[1], System.Globalization.CultureInfo.InvariantCulture);
+                    double mapMousePosX = Convert.ToDouble(mapMousePos[0]);
+                    double mapMousePosY = Convert.ToDouble(mapMousePos[1]);
                     Console.WriteLine("mapMousePosX = {0}, mapMousePosY = {1}", mapMousePosX, mapMousePosY);
                     // Picks the route point nearest the click within 0.1 km. Playback seeks on the
                     // assumption of one GPS point per second. For example, index 30 in a 120 000
