@@ -10,42 +10,22 @@ namespace DPSecureApp.Tests
     public class SettingsTests
     {
         [Fact]
-        public void TimeLapseValue_PacksADaytimeWeekdaySchedule()
+        public void TimeLapseValue_PacksADaytimeScheduleAndOneCrossingMidnight()
         {
-            TimeLapseClass timeLapse = new TimeLapseClass
+            TimeLapseClass daytime = new TimeLapseClass
             {
-                ExclusiveIndex = 4,
-                StartTime = 8,
-                EndTime = 17,
-                Monday = true,
-                Tuesday = true,
-                Wednesday = true,
-                Thursday = true,
-                Friday = true
+                ExclusiveIndex = 4, StartTime = 8, EndTime = 17,
+                Monday = true, Tuesday = true, Wednesday = true, Thursday = true, Friday = true
             };
-
-            Assert.Equal((17 << 20) | (8 << 15) | (0x3E << 8) | 4, timeLapse.TimeLapseValue);
-        }
-
-        [Fact]
-        public void TimeLapseValue_PacksAScheduleCrossingMidnight_AsTheParserDocumentsIt()
-        {
             // ParseDexToTimeLapseClass's own example: 0x00A8_7F05 is end 10, start 16, all seven days, interval 5.
-            TimeLapseClass timeLapse = new TimeLapseClass
+            TimeLapseClass overnight = new TimeLapseClass
             {
-                ExclusiveIndex = 5,
-                StartTime = 16,
-                EndTime = 10,
-                Sunday = true,
-                Monday = true,
-                Tuesday = true,
-                Wednesday = true,
-                Thursday = true,
-                Friday = true,
-                Saturday = true
+                ExclusiveIndex = 5, StartTime = 16, EndTime = 10,
+                Sunday = true, Monday = true, Tuesday = true, Wednesday = true, Thursday = true, Friday = true, Saturday = true
             };
 
-            Assert.Equal(0x00A87F05, timeLapse.TimeLapseValue);
+            Assert.Equal((17 << 20) | (8 << 15) | (0x3E << 8) | 4, daytime.TimeLapseValue);
+            Assert.Equal(0x00A87F05, overnight.TimeLapseValue);
         }
 
         [Fact]
