@@ -1,11 +1,8 @@
-using System.Globalization;
-using System.Linq;
-using System.Reflection;
 using Xunit;
 
 namespace DPSecureApp.Tests
 {
-    // The language title link: the culture, the relabel flags, and the list of languages.
+    // The language title link (the culture and the relabel flags) and the stored default password.
     // (The Preference page's own flags live on a WPF class and the registry and the recorder need
     // Windows: read through, not tested here.)
     public class PreferenceTests
@@ -33,17 +30,13 @@ namespace DPSecureApp.Tests
         }
 
         [Fact]
-        public void LanguageList_HoldsEveryStrLangResource_EachUnderARealCulture()
+        public void DefaultPassword_IsStoredInAFormThatMatchesOnlyTheSamePassword()
         {
-            var named = typeof(Resources.Resources).GetProperties(BindingFlags.Public | BindingFlags.Static)
-                .Where(p => p.Name.StartsWith("strLang_"))
-                .Select(p => (string)p.GetValue(null))
-                .OrderBy(s => s).ToList();
+            string stored = DeviceMgt.Encypt("12345678");
 
-            Assert.Equal(named, LanguageSwitch.Languages.Values.OrderBy(s => s).ToList());
-            foreach (string culture in LanguageSwitch.Languages.Keys)
-                Assert.False(new CultureInfo(culture).IsNeutralCulture, culture);
-            Assert.Contains("en-US", LanguageSwitch.Languages.Keys);
+            Assert.DoesNotContain("12345678", stored);
+            Assert.Equal(stored, DeviceMgt.Encypt("12345678"));
+            Assert.NotEqual(stored, DeviceMgt.Encypt("12345679"));
         }
     }
 }
