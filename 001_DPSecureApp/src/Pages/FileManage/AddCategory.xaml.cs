@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using FirstFloor.ModernUI.Windows.Controls;
 using DPSecureApp.Pages.FileManager;
 
 namespace DPSecureApp.Pages.FileManage
@@ -36,9 +35,6 @@ namespace DPSecureApp.Pages.FileManage
             ShowDialogCategory(false, DPSecureApp.Resources.Resources.strModify);
         }
 
-        /// <summary>
-        /// The dialog stays open while DialogCategory.OkButton_Click shows a warning (it returns false).
-        /// </summary>
         private void ShowDialogCategory(bool isAdd, string title)
         {
             DialogCategory content = new DialogCategory();
@@ -46,33 +42,7 @@ namespace DPSecureApp.Pages.FileManage
             {
                 content.EditName.Text = allCategory.SelectedItem.ToString();
             }
-            ModernDialog dialog = new ModernDialog
-            {
-                Title = title,
-                Content = content,
-                SizeToContent = SizeToContent.WidthAndHeight
-            };
-            Button okButton = new Button
-            {
-                Content = DPSecureApp.Resources.Resources.strConfirm,
-                Style = new Style(typeof(Button), FindResource("PawButton") as Style)
-            };
-            Button cancelButton = new Button
-            {
-                Content = DPSecureApp.Resources.Resources.strCancel,
-                Style = new Style(typeof(Button), FindResource("PawButton") as Style)
-            };
-            okButton.Click += (ss, ee) =>
-            {
-                if (content.OkButton_Click(isAdd, allCategory))
-                {
-                    dialog.Close();
-                }
-            };
-            cancelButton.Click += (ss, ee) => { dialog.Close(); };
-            dialog.Buttons = new Button[] { okButton, cancelButton };
-            dialog.Owner = Window.GetWindow(this);
-            dialog.ShowDialog();
+            SettingLink.ShowNameDialog(this, title, content, () => content.OkButton_Click(isAdd, allCategory));
         }
     }
 }

@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using FirstFloor.ModernUI.Windows.Controls;
 using DPSecureApp.Pages.FileManager;
 
 namespace DPSecureApp.Pages.FileManage
@@ -36,9 +35,6 @@ namespace DPSecureApp.Pages.FileManage
             ShowDialogOwner(false, DPSecureApp.Resources.Resources.strModify);
         }
 
-        /// <summary>
-        /// The dialog stays open while DialogOwner.OkButton_Click shows a warning (it returns false).
-        /// </summary>
         private void ShowDialogOwner(bool isAdd, string title)
         {
             DialogOwner content = new DialogOwner();
@@ -46,33 +42,7 @@ namespace DPSecureApp.Pages.FileManage
             {
                 content.EditName.Text = allOwner.SelectedItem.ToString();
             }
-            ModernDialog dialog = new ModernDialog
-            {
-                Title = title,
-                Content = content,
-                SizeToContent = SizeToContent.WidthAndHeight
-            };
-            Button okButton = new Button
-            {
-                Content = DPSecureApp.Resources.Resources.strConfirm,
-                Style = new Style(typeof(Button), FindResource("PawButton") as Style)
-            };
-            Button cancelButton = new Button
-            {
-                Content = DPSecureApp.Resources.Resources.strCancel,
-                Style = new Style(typeof(Button), FindResource("PawButton") as Style)
-            };
-            okButton.Click += (ss, ee) =>
-            {
-                if (content.OkButton_Click(isAdd, allOwner))
-                {
-                    dialog.Close();
-                }
-            };
-            cancelButton.Click += (ss, ee) => { dialog.Close(); };
-            dialog.Buttons = new Button[] { okButton, cancelButton };
-            dialog.Owner = Window.GetWindow(this);
-            dialog.ShowDialog();
+            SettingLink.ShowNameDialog(this, title, content, () => content.OkButton_Click(isAdd, allOwner));
         }
     }
 }

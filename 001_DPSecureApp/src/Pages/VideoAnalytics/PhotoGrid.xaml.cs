@@ -74,7 +74,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
         /// <summary>
         /// Null or empty data gives a null Source, so the thumbnail shows no image.
         /// </summary>
-        private static System.Windows.Media.Imaging.BitmapImage LoadImage(byte[] imageData)
+        internal static System.Windows.Media.Imaging.BitmapImage LoadImage(byte[] imageData)
         {
             if (imageData == null || imageData.Length == 0) return null;
             var image = new System.Windows.Media.Imaging.BitmapImage();
