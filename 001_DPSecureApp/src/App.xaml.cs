@@ -12,10 +12,8 @@ namespace DPSecureApp
         {
             Resources["Resources"] = new DPSecureApp.Resources.Resources();
             DatabaseSchema.CreateTables();
-            // The Preference page's options, kept in the registry.
-            var common = new Pages.Preference.Common.Common_Function();
-            global_var.AutoSyncTime = common.getRegistryValue("AutoSyncTime").ToString() == "1";
-            global_var.UseDefaultPwd = common.getRegistryValue("DefaultPassword").ToString() == "1";
+            // The Preference page's options and the language, kept in the registry.
+            new Pages.Preference.Common.Common_Function().ReadPreferences();
             base.OnStartup(e);
         }
     }

@@ -55,6 +55,10 @@ namespace DPSecureApp
                 item.Click += (s, e) =>
                 {
                     LanguageSwitch.Select(language.Key);
+                    // Kept like the Preference page's options; App.OnStartup applies it again.
+                    new Pages.Preference.Common.Common_Function().setRegistryValue("Language", language.Key);
+                    global_var.Gtracker.trackEventAsync(TrackingClasses.Category.Preference, TrackingClasses.Action.Prefer_Language, " " + language.Key);
+                    global_var.GA4tracker.trackEventAsync(new System.Collections.Generic.Dictionary<string, object>() { { TrackingClasses_GA4.EventParameter.CultureLanguage, language.Key } }, TrackingClasses_GA4.EventName.Preference);
                     Pages.Preference.Preference.isLangChangedForDriveInfo = true;
                     Pages.Preference.Preference.isLangChangedForFileManage = true;
                     Pages.Preference.Preference.isLangChangedForVideoAnalytics = true;

@@ -2,11 +2,46 @@ using Xunit;
 
 namespace DPSecureApp.Tests
 {
-    // The language title link (the culture and the relabel flags) and the stored default password.
-    // (The Preference page's own flags live on a WPF class and the registry and the recorder need
-    // Windows: read through, not tested here.)
+    // The language title link (the culture and the relabel flags), the stored default password and
+    // the start-up read of the stored options (Mono keeps a registry of its own). (The Preference
+    // page's buttons live on a WPF class and the recorder needs Windows: read through, not tested here.)
     public class PreferenceTests
     {
+        [Fact]
+        public void StoredOptions_ComeBackAsGlobalVarAtStartUp()
+        {
+            var common = new Pages.Preference.Common.Common_Function();
+            string[] names = { "AutoSyncTime", "DefaultPassword", "AutoBackUp", "BackupAndFormat", "DataEncrypt", "PlateDetect", "BackupFolderType", "BackupPath", "Language" };
+            object[] saved = System.Array.ConvertAll(names, common.getRegistryValue);
+            string defaultPath = global_var.BackupPath;
+            try
+            {
+                for (int i = 0; i < 7; i++)
+                    common.setRegistryValue(names[i], 1);
+                common.setRegistryValue("BackupPath", "/tmp/backups");
+                common.setRegistryValue("Language", "fr-FR");
+
+                common.ReadPreferences();
+
+                Assert.True(global_var.AutoSyncTime && global_var.UseDefaultPwd && global_var.AutoBackUp && global_var.BackupAndFormat && global_var.DataEncrypt && global_var.PlateDetect);
+                Assert.Equal("1", global_var.backupFolderType);
+                Assert.Equal("/tmp/backups", global_var.BackupPath);
+                Assert.Equal("fr-FR", global_var.UserLanguage);
+                Assert.Equal("fr-FR", Resources.Resources.Culture.Name);
+            }
+            finally
+            {
+                for (int i = 0; i < names.Length; i++)
+                    common.setRegistryValue(names[i], saved[i]);
+                global_var.AutoSyncTime = global_var.UseDefaultPwd = global_var.AutoBackUp = global_var.BackupAndFormat = global_var.DataEncrypt = global_var.PlateDetect = false;
+                global_var.backupFolderType = "0";
+                global_var.BackupPath = defaultPath;
+                Resources.Resources.Culture = null;
+                global_var.UserLanguage = "en-US";
+                global_var.resx_update = new bool[4];
+            }
+        }
+
         [Fact]
         public void ChoosingALanguage_SetsTheCultureAndRaisesTheRelabelFlags()
         {

@@ -32,5 +32,28 @@ namespace DPSecureApp.Pages.Preference.Common
                 key.SetValue(name, value);
             }
         }
+
+        /// <summary>
+        /// The start-up read (App.OnStartup, before the main window opens): the Preference page's
+        /// options into global_var, and the stored language applied. A value never written keeps
+        /// global_var's default.
+        /// </summary>
+        public void ReadPreferences()
+        {
+            global_var.AutoSyncTime = getRegistryValue("AutoSyncTime").ToString() == "1";
+            global_var.UseDefaultPwd = getRegistryValue("DefaultPassword").ToString() == "1";
+            global_var.AutoBackUp = getRegistryValue("AutoBackUp").ToString() == "1";
+            global_var.BackupAndFormat = getRegistryValue("BackupAndFormat").ToString() == "1";
+            global_var.DataEncrypt = getRegistryValue("DataEncrypt").ToString() == "1";
+            global_var.PlateDetect = getRegistryValue("PlateDetect").ToString() == "1";
+            // "0" names the backup folder by device ID, "1" by user label (NamingMethodSetting).
+            global_var.backupFolderType = getRegistryValue("BackupFolderType").ToString() == "1" ? "1" : "0";
+            string path = getRegistryValue("BackupPath").ToString();
+            if (path != "")
+                global_var.BackupPath = path;
+            string language = getRegistryValue("Language").ToString();
+            if (language != "")
+                LanguageSwitch.Select(language);
+        }
     }
 }

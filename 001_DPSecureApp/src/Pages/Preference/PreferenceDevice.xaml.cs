@@ -48,7 +48,8 @@ namespace DPSecureApp.Pages.Preference
 
         private void AppSettingWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            // The registry is the source of truth on each load; global_var is not read here.
+            // The registry is the source of truth on each load; global_var is read only for the
+            // backup path, whose default is not stored.
             if (common.getRegistryValue("AutoSyncTime").ToString() == "1")
                 ChangeIcon(this.timeSyncBtn, true);
             else
@@ -76,6 +77,93 @@ namespace DPSecureApp.Pages.Preference
             }
             else
                 PwdBoxText.Password = common.getRegistryValue("Words").ToString();
+
+            ChangeIcon(BtnAutoBackup, common.getRegistryValue("AutoBackUp").ToString() == "1");
+            ChangeIcon(BtnDeleteFiles, common.getRegistryValue("BackupAndFormat").ToString() == "1");
+            ChangeIcon(BtnSecure, common.getRegistryValue("DataEncrypt").ToString() == "1");
+            ChangeIcon(BtnPlateDetect, common.getRegistryValue("PlateDetect").ToString() == "1");
+            bool byUserLabel = common.getRegistryValue("BackupFolderType").ToString() == "1";
+            ChangeIcon(BtnNameDeviceID, !byUserLabel);
+            ChangeIcon(BtnNameUserLabel, byUserLabel);
+            BackupPathText.Text = global_var.BackupPath;
+        }
+
+        /// <summary>
+        /// Flips a stored 0/1 option from its stored value, as synctime_BntClick does, and returns
+        /// the new state for global_var.
+        /// </summary>
+        private bool ToggleOption(string name, ModernButton btn)
+        {
+            bool isOn = common.getRegistryValue(name).ToString() != "1";
+            common.setRegistryValue(name, isOn ? 1 : 0);
+            ChangeIcon(btn, isOn);
+            return isOn;
+        }
+
+        private void TrackOption(string action, string parameter, bool isOn)
+        {
+            global_var.Gtracker.trackEventAsync(TrackingClasses.Category.Preference, action, isOn ? " ON" : " OFF");
+            global_var.GA4tracker.trackEventAsync(new System.Collections.Generic.Dictionary<string, object>() { { parameter, isOn ? TrackingClasses_GA4.Setting.ON : TrackingClasses_GA4.Setting.OFF } }, TrackingClasses_GA4.EventName.Preference);
+        }
+
+        private void BtnAutoBackup_Click(object sender, RoutedEventArgs e)
+        {
+            global_var.AutoBackUp = ToggleOption("AutoBackUp", BtnAutoBackup);
+            TrackOption(TrackingClasses.Action.Prefer_AutoBackup, TrackingClasses_GA4.EventParameter.AutoBackup, global_var.AutoBackUp);
+        }
+
+        private void BtnDeleteFiles_Click(object sender, RoutedEventArgs e)
+        {
+            global_var.BackupAndFormat = ToggleOption("BackupAndFormat", BtnDeleteFiles);
+            TrackOption(TrackingClasses.Action.Prefer_DeleteFiles, TrackingClasses_GA4.EventParameter.BackupAndFormat, global_var.BackupAndFormat);
+        }
+
+        private void BtnSecure_Click(object sender, RoutedEventArgs e)
+        {
+            global_var.DataEncrypt = ToggleOption("DataEncrypt", BtnSecure);
+            TrackOption(TrackingClasses.Action.Prefer_Secure, TrackingClasses_GA4.EventParameter.SecureData, global_var.DataEncrypt);
+        }
+
+        /// <summary>
+        /// The UA tracker has no plate action; only GA4 gets the event.
+        /// </summary>
+        private void BtnPlateDetect_Click(object sender, RoutedEventArgs e)
+        {
+            global_var.PlateDetect = ToggleOption("PlateDetect", BtnPlateDetect);
+            global_var.GA4tracker.trackEventAsync(new System.Collections.Generic.Dictionary<string, object>() { { TrackingClasses_GA4.EventParameter.Detection, global_var.PlateDetect ? TrackingClasses_GA4.Setting.PlateON : TrackingClasses_GA4.Setting.PlateOFF } }, TrackingClasses_GA4.EventName.Preference);
+        }
+
+        /// <summary>
+        /// Stored as NamingMethodSetting's number, which USBCamera reads back as backupFolderType
+        /// "0" (device ID) or "1" (user label).
+        /// </summary>
+        private void BtnNaming_Click(object sender, RoutedEventArgs e)
+        {
+            TrackingClasses_GA4.NamingMethodSetting naming = sender == BtnNameUserLabel ? TrackingClasses_GA4.NamingMethodSetting.UserName : TrackingClasses_GA4.NamingMethodSetting.DeviceID;
+            common.setRegistryValue("BackupFolderType", (int)naming);
+            global_var.backupFolderType = ((int)naming).ToString();
+            ChangeIcon(BtnNameDeviceID, naming == TrackingClasses_GA4.NamingMethodSetting.DeviceID);
+            ChangeIcon(BtnNameUserLabel, naming == TrackingClasses_GA4.NamingMethodSetting.UserName);
+            global_var.GA4tracker.trackEventAsync(new System.Collections.Generic.Dictionary<string, object>() { { TrackingClasses_GA4.EventParameter.NamingMethod, naming.ToString() } }, TrackingClasses_GA4.EventName.Preference);
+        }
+
+        /// <summary>
+        /// The chosen folder takes effect at the next backup, which reads global_var.BackupPath.
+        /// </summary>
+        private void BtnBackupPath_Click(object sender, RoutedEventArgs e)
+        {
+            System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog();
+            dialog.Description = DPSecureApp.Resources.Resources.Msg_SelectBackupPath;
+            dialog.SelectedPath = global_var.BackupPath;
+            if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            {
+                common.setRegistryValue("BackupPath", dialog.SelectedPath);
+                global_var.BackupPath = dialog.SelectedPath;
+                BackupPathText.Text = dialog.SelectedPath;
+
+                global_var.Gtracker.trackEventAsync(TrackingClasses.Category.Preference, TrackingClasses.Action.Prefer_Path);
+                global_var.GA4tracker.trackEventAsync(new System.Collections.Generic.Dictionary<string, object>() { { TrackingClasses_GA4.EventParameter.ClickEvent, TrackingClasses_GA4.Click.PathofBackup } }, TrackingClasses_GA4.EventName.Preference);
+            }
         }
 
         private void synctime_BntClick(object sender, RoutedEventArgs e)
