@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net.NetworkInformation;
 using System.Threading;
 using Analytics;
 using DPSecureApp.Pages.FileManage;
@@ -52,7 +53,7 @@ namespace DPSecureApp
 
         // Program state
         public static bool islite = false;
-        public static bool NetWorkStatus = false;
+        public static bool NetWorkStatus = NetworkInterface.GetIsNetworkAvailable();
         public static bool PlateDetect = false;
         public static bool SWUpgradeReminderIsShow = false;
         public static bool refreshIsShow = false;
@@ -64,6 +65,12 @@ namespace DPSecureApp
         public static string UserLanguage = "en-US";
         public static bool[] resx_update = new bool[4];
         public static Dictionary<string, bool> EnableList = new Dictionary<string, bool>();
+
+        // NetWorkStatus follows the network as it comes and goes.
+        static global_var()
+        {
+            NetworkChange.NetworkAvailabilityChanged += (s, e) => NetWorkStatus = e.IsAvailable;
+        }
 
         // File Manager
         public static bool isCategoryQuery = false;

@@ -38,6 +38,7 @@ namespace DPSecureApp.Tests
         {
             DB.SQLiteCmdExecution(global_var.DB_Name, "DELETE FROM " + global_var.DATA_TABLE + " WHERE Camera = '" + Camera + "'");
             DB.SQLiteCmdExecution(global_var.DB_Name, "DELETE FROM " + global_var.CATEGORY_TABLE + " WHERE CATEGORY = 'FM-TEST-CAT'");
+            DB.SQLiteCmdExecution(global_var.DB_Name, "DELETE FROM " + global_var.OWNER_TABLE + " WHERE OWNER = 'FM-TEST-OWNER'");
         }
 
         private void AddRow(string name, string url, string createDate, string owner, string category, string desc, string lat, string lng)
@@ -121,6 +122,22 @@ namespace DPSecureApp.Tests
             Assert.Equal("", categories[0]);
             Assert.Contains("FM-TEST-CAT", categories);
             Assert.Equal("", DatabaseMethod.getOwner()[0]);
+        }
+
+        [Fact]
+        public void Delete_RemovesTheNameFromItsTableAndHeaderFilter()
+        {
+            DB.SQLiteCmdExecution(global_var.DB_Name, "INSERT INTO " + global_var.OWNER_TABLE + " (OWNER) VALUES ('FM-TEST-OWNER')");
+            DB.SQLiteCmdExecution(global_var.DB_Name, "INSERT INTO " + global_var.CATEGORY_TABLE + " (CATEGORY) VALUES ('FM-TEST-CAT')");
+            global_var.totalOwnerQueryItemList = DatabaseMethod.getOwner().Select(n => new ComboBoxQueryItem { ItemName = n }).ToList();
+            global_var.totalCategoryQueryItemList = DatabaseMethod.getCategory().Select(n => new ComboBoxQueryItem { ItemName = n }).ToList();
+
+            DatabaseMethod.deleteOwner("FM-TEST-OWNER");
+            DatabaseMethod.deleteCategory("FM-TEST-CAT");
+            Assert.DoesNotContain("FM-TEST-OWNER", DatabaseMethod.getOwner());
+            Assert.DoesNotContain("FM-TEST-CAT", DatabaseMethod.getCategory());
+            Assert.Equal(DatabaseMethod.getOwner(), global_var.totalOwnerQueryItemList.Select(i => i.ItemName));
+            Assert.Equal(DatabaseMethod.getCategory(), global_var.totalCategoryQueryItemList.Select(i => i.ItemName));
         }
 
         [Fact]

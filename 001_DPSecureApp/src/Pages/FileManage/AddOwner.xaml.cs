@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -7,7 +8,8 @@ namespace DPSecureApp.Pages.FileManage
 {
     /// <summary>
     /// The owner list of the owner / category settings: add a name or rename the selected one
-    /// through DialogOwner, which writes the table, the DATA rows and this list.
+    /// through DialogOwner, which writes the table, the DATA rows and this list; delete the selected
+    /// one from the table, the header filter's list and this list (the DATA rows keep it).
     /// </summary>
     public partial class AddOwner : UserControl
     {
@@ -32,7 +34,19 @@ namespace DPSecureApp.Pages.FileManage
             {
                 return;
             }
-            ShowDialogOwner(false, DPSecureApp.Resources.Resources.strModify);
+            ShowDialogOwner(false, DPSecureApp.Resources.Resources.strModifyOwner);
+        }
+
+        private void DeleteBtn_Click(object sender, RoutedEventArgs e)
+        {
+            if (allOwner.SelectedIndex < 0)
+            {
+                return;
+            }
+            DatabaseMethod.deleteOwner(allOwner.SelectedItem.ToString());
+            allOwner.Items.Remove(allOwner.SelectedItem);
+            DPSecureApp.global_var.Gtracker.trackEventAsync(TrackingClasses.Category.OwnerCategory, TrackingClasses.Action.OC_DeleteOwner);
+            DPSecureApp.global_var.GA4tracker.trackEventAsync(new Dictionary<string, object>() { { TrackingClasses_GA4.EventParameter.ClickEvent, TrackingClasses_GA4.Click.DeleteOwner } }, TrackingClasses_GA4.EventName.OwnerCategory);
         }
 
         private void ShowDialogOwner(bool isAdd, string title)

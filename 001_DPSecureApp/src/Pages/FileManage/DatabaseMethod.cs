@@ -1,8 +1,10 @@
 using DPSecureApp.BackUpProc;
+using DPSecureApp.Pages.FileManage;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
+using System.Linq;
 
 namespace DPSecureApp.Pages.FileManager
 {
@@ -96,6 +98,36 @@ namespace DPSecureApp.Pages.FileManager
                 DB.SQLiteCmdExecution(global_var.DB_Name, "DELETE FROM " + global_var.DATA_TABLE + " WHERE URL = @URL",
                     new[] { new SQLiteParameter("@URL", url) });
             }
+        }
+
+        /// <summary>
+        /// Removes the name from the owner table and from the owner header filter's list.
+        /// </summary>
+        public static void deleteOwner(string owner)
+        {
+            deleteName(global_var.OWNER_TABLE, "OWNER", owner, global_var.totalOwnerQueryItemList);
+        }
+
+        /// <summary>
+        /// Removes the name from the category table and from the category header filter's list.
+        /// </summary>
+        public static void deleteCategory(string category)
+        {
+            deleteName(global_var.CATEGORY_TABLE, "CATEGORY", category, global_var.totalCategoryQueryItemList);
+        }
+
+        /// <summary>
+        /// The query list's entry 0 is the empty value (relabelled for the menu), so the name's
+        /// entry is the last one that carries it.
+        /// </summary>
+        private static void deleteName(string table, string column, string name, List<ComboBoxQueryItem> queryItems)
+        {
+            lock (Backup_Thread.lockerForSqliteCmd)
+            {
+                DB.SQLiteCmdExecution(global_var.DB_Name, "DELETE FROM " + table + " WHERE " + column + " = @name",
+                    new[] { new SQLiteParameter("@name", name) });
+            }
+            queryItems.Remove(queryItems.LastOrDefault(item => item.ItemName == name));
         }
 
         private static List<VideoInfoTable> readVideoInfoMembers(string sqlCommand, SQLiteParameter[] parameters)

@@ -2287,7 +2287,8 @@ namespace DPSecureApp.Pages.FileManage
         /// <summary>
         /// Runs on the UI thread. The map page is loaded centred on the first point of the first
         /// segment, and the route is drawn only after NavigationCompleted releases the semaphore or
-        /// 10 s pass. Without a network, a connection-lost page is shown instead.
+        /// 10 s pass. Without a network, a connection-lost page is shown instead, with the hide
+        /// button that leads to the edit panel.
         /// </summary>
         private async void parseGPSBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -2321,6 +2322,7 @@ namespace DPSecureApp.Pages.FileManage
                 {
                     double timeWait = 10;
                     ShowConnectionLost();
+                    MapGrid.Visibility = Visibility.Visible;
                     await semaphore.WaitAsync(TimeSpan.FromSeconds(timeWait));
                 }
             }

@@ -13,8 +13,8 @@ namespace DPSecureApp.Pages.FileManage
     /// <summary>
     /// The full-size viewer: the File Manager's videos and photos (PlayList, PlayIndex) in its own
     /// player, starting where the page's player was. When its window closes, the position, volume
-    /// and play state go to global_var for the page to take back, and PlayIndex tells the page
-    /// which item was shown last.
+    /// and play state go to global_var for the page to take back, the player and its LibVLC are
+    /// disposed, and PlayIndex tells the page which item was shown last.
     /// </summary>
     public partial class MediaCabinetContent : UserControl
     {
@@ -50,6 +50,9 @@ namespace DPSecureApp.Pages.FileManage
                 global_var.vlcVolume = volume;
                 global_var.vlcState = _mediaPlayer.State;
                 _mediaPlayer.Stop();
+                vlcPlayer.MediaPlayer = null;
+                _mediaPlayer.Dispose();
+                _libVLC.Dispose();
             };
         }
 
