@@ -47,7 +47,7 @@ namespace DPSecureApp
         private WebCamDialog webcamDialog = new WebCamDialog();
 
         private string lastBackupDate = "";
-        private static string DB_Name => global_var.DB_Name;
+        private readonly static string DB_Name = "data.db";
         /// <summary>
         /// This field is static, so every DriveInfo instance shares it. Each database method
         /// assigns a fresh DatabaseStructure to it before use, so no instance relies on a

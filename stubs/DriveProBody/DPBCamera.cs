@@ -1,7 +1,12 @@
 // Stand-in for the DriveProBody camera library (see DPBClass.cs): one simulated camera, read
-// from <camera folder>/camera.ini and written back to it. Keys (case-insensitive, '#' starts a
-// comment line, a missing key takes the default in brackets):
+// from <camera folder>/camera.ini and written back to it. Like a camera answering each command,
+// every read and write goes to the file, so all objects of one camera agree and an edit of the
+// file shows at once (model, uuid, diskletter and the flags and webcam names that never change are
+// read when the object is made). Keys (case-insensitive, '#' starts a comment line, a missing key
+// takes the default in brackets):
 //   model, uuid [folder name], version, userlabel, password [empty = no password],
+//   passwordRemovable [1; 0 = the camera has no password feature],
+//   passwordErrorCnt [0] (wrong passwords in a row; the program locks out at its maximum),
 //   battery [-1 = no reading; else percent 0..100, level LV0..LV4 in steps of 20],
 //   isOldDPB10, isSupportWebcamMode, isWebcamMode, isSdCardStatusError [0; 1 = true],
 //   teamSyncGroup [0], reservedSpace [-1] (MB kept back by the camera),
@@ -17,6 +22,8 @@
 //   userlabel=Officer 12
 //   password=
 //   battery=76
+//   reservedSpace=600
+//   videoSize=282,167
 //   RESOLUTION=1
 //   TIME_ZONE=22
 using System;
@@ -43,30 +50,20 @@ namespace DriveProBody
         {
             internal const string IniFileName = "camera.ini";
 
+            // One lock for every camera object: a read-modify-write of camera.ini is not interleaved.
+            private static readonly object iniLock = new object();
             private readonly string iniPath;
-            private readonly List<string> iniLines;
-            private string password;
-            private string label;
-            private long timeOffset;
 
             internal DPBCamera(string folder)
             {
                 iniPath = Path.Combine(folder, IniFileName);
-                iniLines = File.ReadAllLines(iniPath).ToList();
 
                 model = Read("model", "");
                 uuid = Read("uuid", Path.GetFileName(folder));
-                version = Read("version", "");
-                label = Read("userlabel", "");
-                password = Read("password", "");
                 diskletter = Read("diskletter", Path.Combine(folder, "disk"));
                 productname = Constants.dicProductName.TryGetValue(model, out string name) ? name : "";
                 isOldDPB10 = ReadBool("isOldDPB10");
                 isSupportWebcamMode = ReadBool("isSupportWebcamMode");
-                isWebcamMode = ReadBool("isWebcamMode");
-                isSdCardStatusError = ReadBool("isSdCardStatusError");
-                teamSyncGroup = ReadInt("teamSyncGroup", 0);
-                timeOffset = ReadInt("timeOffset", 0);
                 webcamDeviceObject = new WebcamDevice
                 {
                     CameraName = Read("CameraName", ""),
@@ -75,40 +72,51 @@ namespace DriveProBody
                     MonikerString = Read("MonikerString", ""),
                     WaveInDeviceIndex = ReadInt("WaveInDeviceIndex", -1)
                 };
-                settings = new Settings();
-                foreach (string setting in Settings.Names)
-                    settings.values[setting] = ReadInt(setting, -1);
-                UpdateReservedSpace_VideoSize();
+                settings = new Settings(setting => ReadInt(setting, -1));
             }
 
             public string uuid { get; }
             public string model { get; }
             public string productname { get; }
-            public string version { get; private set; }
+            public string version => Read("version", "");
             public string diskletter { get; }
             public bool isOldDPB10 { get; }
             public bool isSupportWebcamMode { get; }
-            public bool isWebcamMode { get; private set; }
-            public bool isSdCardStatusError { get; private set; }
-            public int teamSyncGroup { get; private set; }
-            public int reservedSpace { get; private set; }
-            public int videoSize { get; private set; }
-            public int passwordErrorCnt { get; set; }
+            public bool isWebcamMode => ReadBool("isWebcamMode");
+            public bool isSdCardStatusError => ReadBool("isSdCardStatusError");
+            public int teamSyncGroup => ReadInt("teamSyncGroup", 0);
+            public int reservedSpace => ReadInt("reservedSpace", -1);
+
+            /// <summary>The clip size of the current resolution from camera.ini (-1 when not given).</summary>
+            public int videoSize
+            {
+                get
+                {
+                    string[] sizes = Read("videoSize", "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    int resolution = settings.RESOLUTION;
+                    if (resolution >= 0 && resolution < sizes.Length && int.TryParse(sizes[resolution].Trim(), out int size))
+                        return size;
+                    return -1;
+                }
+            }
+            public int passwordErrorCnt
+            {
+                get { return ReadInt("passwordErrorCnt", 0); }
+                set { Write("passwordErrorCnt", value.ToString(CultureInfo.InvariantCulture)); }
+            }
             public BackupStatus backupStatus { get; private set; } = BackupStatus.Plugged;
             public Settings settings { get; }
             public WebcamDevice webcamDeviceObject { get; }
 
             public string userlabel
             {
-                get { return label; }
-                set
-                {
-                    label = value ?? "";
-                    Write("userlabel", label);
-                }
+                get { return Read("userlabel", ""); }
+                set { Write("userlabel", value ?? ""); }
             }
 
             public bool islock => password != "";
+
+            private string password => Read("password", "");
 
             /// <summary>The camera has the password feature (key passwordRemovable, 1 unless set to 0).</summary>
             public bool passwordRemovable => ReadInt("passwordRemovable", 1) == 1;
@@ -149,7 +157,6 @@ namespace DriveProBody
             {
                 if (!isSupportWebcamMode)
                     return false;
-                isWebcamMode = true;
                 Write("isWebcamMode", "1");
                 return true;
             }
@@ -162,7 +169,7 @@ namespace DriveProBody
 
             public bool SetDateTime(DateTime dateTime, TIME_ZONE timeZone)
             {
-                timeOffset = (long)Math.Round((dateTime - DateTime.Now).TotalSeconds);
+                long timeOffset = (long)Math.Round((dateTime - DateTime.Now).TotalSeconds);
                 Write("timeOffset", timeOffset.ToString(CultureInfo.InvariantCulture));
                 SetSetting("TIME_ZONE", (int)timeZone);
                 return true;
@@ -170,7 +177,7 @@ namespace DriveProBody
 
             public string getDateTime()
             {
-                return DateTime.Now.AddSeconds(timeOffset).ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture);
+                return DateTime.Now.AddSeconds(ReadInt("timeOffset", 0)).ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture);
             }
 
             // Passwords
@@ -222,7 +229,6 @@ namespace DriveProBody
 
             private void SetPassword(string pwd)
             {
-                password = pwd;
                 Write("password", pwd);
             }
 
@@ -234,7 +240,6 @@ namespace DriveProBody
                     return false;
                 if (!EraseStorage())
                     return false;
-                isSdCardStatusError = false;
                 Write("isSdCardStatusError", "0");
                 return true;
             }
@@ -242,17 +247,15 @@ namespace DriveProBody
             /// <summary>Empties the storage, removes the password and sets the label to empty and every setting the model has to 0.</summary>
             public bool ResetToFactory(bool completeFormat)
             {
-                EraseStorage();
-                isSdCardStatusError = false;
+                if (!EraseStorage())
+                    return false;
                 Write("isSdCardStatusError", "0");
                 SetPassword("");
                 passwordErrorCnt = 0;
                 userlabel = "";
-                teamSyncGroup = 0;
                 Write("teamSyncGroup", "0");
                 foreach (string setting in Settings.Names)
                     SetSetting(setting, 0);
-                UpdateReservedSpace_VideoSize();
                 return true;
             }
 
@@ -280,7 +283,6 @@ namespace DriveProBody
                 }
                 if (newVersion == "")
                     return false;
-                version = newVersion;
                 Write("version", newVersion);
                 return true;
             }
@@ -296,15 +298,9 @@ namespace DriveProBody
                 return true;
             }
 
-            /// <summary>Reads reservedSpace and the clip size of the current resolution from camera.ini (-1 when not given).</summary>
+            /// <summary>reservedSpace and videoSize are read from camera.ini at each call: nothing to fetch.</summary>
             public void UpdateReservedSpace_VideoSize()
             {
-                reservedSpace = ReadInt("reservedSpace", -1);
-                string[] sizes = Read("videoSize", "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                int resolution = settings.RESOLUTION;
-                videoSize = -1;
-                if (resolution >= 0 && resolution < sizes.Length && int.TryParse(sizes[resolution].Trim(), out int size))
-                    videoSize = size;
             }
 
             // Settings: a value is stored only when the model has the setting.
@@ -343,23 +339,21 @@ namespace DriveProBody
 
             public bool SetTeamSyncGroup(int group)
             {
-                teamSyncGroup = group;
                 Write("teamSyncGroup", group.ToString(CultureInfo.InvariantCulture));
                 return true;
             }
 
             private bool SetSetting(string name, int value)
             {
-                if (settings.values[name] < 0 || value < 0)
+                if (ReadInt(name, -1) < 0 || value < 0)
                     return false;
-                settings.values[name] = value;
                 Write(name, value.ToString(CultureInfo.InvariantCulture));
                 return true;
             }
 
             // camera.ini
 
-            private int FindLine(string key)
+            private static int FindLine(List<string> iniLines, string key)
             {
                 return iniLines.FindIndex(line =>
                 {
@@ -369,11 +363,18 @@ namespace DriveProBody
                 });
             }
 
+            // An unplugged camera (its folder gone) answers with the defaults.
+            private List<string> Lines()
+            {
+                return File.Exists(iniPath) ? File.ReadAllLines(iniPath).ToList() : new List<string>();
+            }
+
             private string Read(string key, string defaultValue)
             {
-                lock (iniLines)
+                lock (iniLock)
                 {
-                    int index = FindLine(key);
+                    List<string> iniLines = Lines();
+                    int index = FindLine(iniLines, key);
                     return index < 0 ? defaultValue : iniLines[index].Substring(iniLines[index].IndexOf('=') + 1).Trim();
                 }
             }
@@ -391,9 +392,10 @@ namespace DriveProBody
 
             private void Write(string key, string value)
             {
-                lock (iniLines)
+                lock (iniLock)
                 {
-                    int index = FindLine(key);
+                    List<string> iniLines = Lines();
+                    int index = FindLine(iniLines, key);
                     if (index < 0)
                         iniLines.Add(key + "=" + value);
                     else

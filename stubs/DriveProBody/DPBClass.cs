@@ -14,8 +14,8 @@
 // diskletter + ":" is the storage folder, as the program expects. A folder name may end in ':' on
 // Linux; on Windows it may not, so there camera.ini names a real drive instead (diskletter=X after
 // e.g. `subst X: C:\cams\cam1\disk`), and the storage is X:\.
-// Writes (Set*, userlabel, passwords, FormatDisk, ResetToFactory, UpgradeFirmwareZip) go to
-// camera.ini at once, so a later GetCameras() sees them.
+// Reads and writes (Set*, userlabel, passwords, FormatDisk, ResetToFactory, UpgradeFirmwareZip) go to
+// camera.ini each time, so every object of a camera, old or new, sees them.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,7 +1,7 @@
 // Stand-in for the DriveProBody camera library (see DPBClass.cs): a camera's settings as the
 // program reads them. Each value is the setting's combo index; -1 means the model lacks it.
-// The values come from camera.ini (key = the name below); the camera's Set* methods change them.
-using System.Collections.Generic;
+// Each value is read from camera.ini when asked (key = the name below); the camera's Set* methods change them.
+using System;
 
 namespace DriveProBody
 {
@@ -16,11 +16,16 @@ namespace DriveProBody
             "VIDEOLOOPRECORD", "VIDEOSTAMP", "VOICE_RECORDING", "VOICE_SAMPLERATE", "WATERMARK"
         };
 
-        internal readonly Dictionary<string, int> values = new Dictionary<string, int>();
+        private readonly Func<string, int> read;
+
+        internal Settings(Func<string, int> read)
+        {
+            this.read = read;
+        }
 
         private int Get(string name)
         {
-            return values.TryGetValue(name, out int value) ? value : -1;
+            return read(name);
         }
 
         public int AUTOMODE => Get("AUTOMODE");

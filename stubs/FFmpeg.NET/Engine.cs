@@ -1,6 +1,6 @@
 // Stand-in for FFmpeg.NET (not served): a small working Engine that runs the ffmpeg program
 // it is given. ExecuteAsync runs ffmpeg with the caller's arguments; GetMetaDataAsync reads the
-// stream bit rates from what "ffmpeg -i <file>" prints.
+// stream bit rates from what "ffmpeg -i <file>" prints (for video, the file's where its stream line has none).
 using System;
 using System.Diagnostics;
 using System.Linq;
@@ -42,9 +42,11 @@ namespace FFmpeg.NET
             if (!video.Success)
                 return null;
             Match audio = Regex.Match(info, @"Stream #.*?: Audio: (.*)");
+            // An AVI's video stream line often carries no kb/s; "Duration: ..., bitrate: 531 kb/s" does.
+            Match container = Regex.Match(info, @"Duration: .*?bitrate: (.*)");
             return new MetaData
             {
-                VideoData = new MetaData.StreamData { BitRateKbs = BitRateKbs(video.Groups[1].Value) },
+                VideoData = new MetaData.StreamData { BitRateKbs = BitRateKbs(video.Groups[1].Value) ?? (container.Success ? BitRateKbs(container.Groups[1].Value) : null) },
                 AudioData = audio.Success ? new MetaData.StreamData { BitRateKbs = BitRateKbs(audio.Groups[1].Value) } : null
             };
         }

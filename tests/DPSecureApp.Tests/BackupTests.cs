@@ -77,10 +77,13 @@ namespace DPSecureApp.Tests
         {
             DatabaseStructure DB = new DatabaseStructure(global_var.DB_Name);
             List<Dictionary<string, string>> rows = new List<Dictionary<string, string>>();
-            using (SQLiteDataReader reader = DB.SQLiteCmdResultData(global_var.DB_Name, "SELECT * FROM DATA WHERE Camera = '" + uuid + "'"))
+            using (SQLiteConnection conn = DB.OpenConn(global_var.DB_Name))
+            using (SQLiteCommand cmd = new SQLiteCommand("SELECT * FROM DATA WHERE Camera = @uuid", conn))
             {
-                while (reader.Read())
-                    rows.Add(Enumerable.Range(0, reader.FieldCount).ToDictionary(reader.GetName, i => reader[i].ToString()));
+                cmd.Parameters.AddWithValue("@uuid", uuid);
+                using (SQLiteDataReader reader = cmd.ExecuteReader())
+                    while (reader.Read())
+                        rows.Add(Enumerable.Range(0, reader.FieldCount).ToDictionary(reader.GetName, i => reader[i].ToString()));
             }
             return rows;
         }
@@ -213,6 +216,25 @@ namespace DPSecureApp.Tests
             AddCamera(root, "a", "model=DPB10", "uuid=A", "RESOLUTION=0", "password=secret12");
 
             Assert.False(CheckRemainingRecordingTime.GetRecordingTimeInSecs(Camera("A"), out double freeGB, out uint seconds));
+            Assert.Equal(0u, seconds);
+        }
+
+        // The program keeps camera objects across rescans: a write through an older object keeps
+        // a newer one's, and the card's object reads what another object wrote.
+        [Fact]
+        public void CameraObjects_OfOneCameraShareItsState()
+        {
+            AddCamera(NewCamerasDir(), "a", "model=DPB10", "uuid=A", "RESOLUTION=0", "userlabel=Officer 1");
+            DPBCamera card = Camera("A");
+            DPBCamera rescanned = Camera("A");
+
+            rescanned.userlabel = "Officer 9";
+            rescanned.passwordErrorCnt = 3;
+            card.SetResolution(RESOLUTION.SD);
+
+            Assert.Equal("Officer 9", Camera("A").userlabel);
+            Assert.Equal(3, Camera("A").passwordErrorCnt);
+            Assert.True(CheckRemainingRecordingTime.GetRecordingTimeInSecs(rescanned, out double freeGB, out uint seconds));
             Assert.Equal(0u, seconds);
         }
 

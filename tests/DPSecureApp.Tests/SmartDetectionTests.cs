@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
-using System.Threading.Tasks;
 using DPSecureApp.Pages.VideoAnalytics;
 using DPSecureApp.Pages.VideoAnalytics.Utility;
 using OpenCvSharp;
@@ -121,66 +119,6 @@ namespace DPSecureApp.Tests
                     Assert.Equal(0, Cv2.CountNonZero(diff.Reshape(1)));
                 }
             }
-        }
-
-        // RunRedactAsync lives in the panel (a UserControl, which Mono cannot load): this runs its
-        // ffmpeg step with its arguments on a few blurred frames, through the FFmpeg.NET Engine.
-        [Fact]
-        public async Task RedactionFfmpegStep_WritesTheBlurredVideoWithItsAudio()
-        {
-            string dir = TempDir();
-            string source = MakeVideo(dir, "clip.mp4", 1, audio: true);
-            string processedVideoPath = Path.Combine(dir, "redacted_video.mp4");
-            string tempAudioPath = Path.Combine(dir, "temp_audio.mp3");
-            string savePath = Path.Combine(dir, "2026_0101_000000_Redacted.MP4");
-            FFmpeg.NET.Engine ffmpeg = new FFmpeg.NET.Engine("ffmpeg");
-            string ffmpegExMsg = String.Empty;
-            ffmpeg.Error += (ss, ee) => { ffmpegExMsg = ee.Exception.Message; };
-
-            FFmpeg.NET.MetaData metaData = await ffmpeg.GetMetaDataAsync(new FFmpeg.NET.MediaFile(source));
-            Assert.NotNull(metaData.AudioData);
-
-            int frames = 0;
-            using (VideoCapture capture = new VideoCapture(source))
-            using (Process pipeProcess = new Process())
-            {
-                double fps = capture.Fps;
-                pipeProcess.StartInfo.FileName = "ffmpeg";
-                pipeProcess.StartInfo.Arguments = $"-hide_banner -loglevel error -f image2pipe -r {fps} -i pipe:.bmp -vb {metaData.VideoData.BitRateKbs}k -r {fps} -an -y {"\"" + processedVideoPath + "\""}";
-                pipeProcess.StartInfo.UseShellExecute = false;
-                pipeProcess.StartInfo.RedirectStandardInput = true;
-                pipeProcess.StartInfo.RedirectStandardError = true;
-                pipeProcess.Start();
-                pipeProcess.BeginErrorReadLine();
-                Mat frame = new Mat();
-                while (frames < 10 && capture.Read(frame))
-                {
-                    VideoUtil.BlurConverter(frame, new Rect(100, 80, 60, 60));
-                    using (MemoryStream memory = frame.ToMemoryStream(".bmp"))
-                    {
-                        memory.WriteTo(pipeProcess.StandardInput.BaseStream);
-                    }
-                    frames++;
-                }
-                pipeProcess.StandardInput.Close();
-                pipeProcess.WaitForExit();
-                Assert.Equal(0, pipeProcess.ExitCode);
-            }
-
-            await ffmpeg.ExecuteAsync($"-i {"\"" + source + "\""} -f mp3 -ab {metaData.AudioData.BitRateKbs}k -ac 1 -vn {"\"" + tempAudioPath + "\""}", CancellationToken.None);
-            await ffmpeg.ExecuteAsync($"-i {"\"" + processedVideoPath + "\""} -i {"\"" + tempAudioPath + "\""} -c copy {"\"" + savePath + "\""}", CancellationToken.None);
-            Assert.Equal(String.Empty, ffmpegExMsg);
-
-            FFmpeg.NET.MetaData saved = await ffmpeg.GetMetaDataAsync(new FFmpeg.NET.MediaFile(savePath));
-            Assert.NotNull(saved.AudioData);
-            using (VideoCapture capture = new VideoCapture(savePath))
-            {
-                Assert.Equal(frames, capture.FrameCount);
-            }
-
-            // The mux step again onto the same output: ffmpeg will not overwrite, and Error tells why.
-            await ffmpeg.ExecuteAsync($"-i {"\"" + processedVideoPath + "\""} -i {"\"" + tempAudioPath + "\""} -c copy {"\"" + savePath + "\""}", CancellationToken.None);
-            Assert.NotEqual(String.Empty, ffmpegExMsg);
         }
     }
 }

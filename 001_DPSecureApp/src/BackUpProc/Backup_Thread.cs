@@ -57,7 +57,7 @@ namespace DPSecureApp.BackUpProc
         private const string TRANSCEND_AUDIO_FOLDER = "AUDIO";
         private const string TRANSCEND_EMR_FOLDER = "EVENT";
         private const string TRANSCEND_TIMELAPSE_FOLDER = "TIMELAPSE";
-        public static string DB_FILE_NAME => global_var.DB_Name;
+        public const string DB_FILE_NAME = "data.db";
 
         #endregion Const
 

@@ -19,7 +19,7 @@ namespace DPSecureApp.BackUpProc
     {
         public DatabaseStructure()
         {
-            CreateSQLiteDatabase(global_var.DB_Name);
+            CreateSQLiteDatabase("data.db");
         }
 
         public DatabaseStructure(String Database)

@@ -9,7 +9,9 @@ using DriveProBody;
 using DPSecureApp.Pages.NewSettings;
 
 
+#if !_NI
 using Sentry;
+#endif
 
 namespace DPSecureApp.Pages.NewSettings
 {

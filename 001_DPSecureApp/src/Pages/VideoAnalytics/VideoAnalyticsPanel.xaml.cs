@@ -442,7 +442,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
                 bool isTabFace = this.TabFace.IsSelected;
                 await Task.Run(() => SaveFrame(saveFilePath, isTabFace));
                 string SHA2_value = DPSecureApp.BackUpProc.Backup_Thread.computeSHA2(saveFilePath);
-                string query_data = "INSERT INTO " + global_var.DATA_TABLE + " (FileName, Camera,AgentID,GPSLatitude,GPSLongitude, UploadDate, URL, Category, Description, Retention, SHA2, CreateDate) " +
+                string query_data = "INSERT INTO DATA (FileName, Camera,AgentID,GPSLatitude,GPSLongitude, UploadDate, URL, Category, Description, Retention, SHA2, CreateDate) " +
             "VALUES ('" + Path.GetFileNameWithoutExtension(saveFileName) + "', '" + currentVideoInfo.Camera?.Replace("'", "''") + "', '', '', '', " +
             "'" + saveTime.ToString("yyyy/MM/dd HH:mm:ss") + "', '" + saveFilePath.Replace("'", "''") + "', '', '', '', '" + SHA2_value + "', '" + saveTime.ToString("yyyy/MM/dd HH:mm:ss") + "')  ";
 
@@ -1876,7 +1876,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
                 string Videotime = ts.ToString(@"mm\:ss");
                 string SHA2_value = DPSecureApp.BackUpProc.Backup_Thread.computeSHA2(saveFilePath);
                 var createTime = _exportTime.ToString("yyyy/MM/dd HH:mm:ss");
-                string query_data = "INSERT INTO " + global_var.DATA_TABLE + " (FileName, Camera,AgentID,GPSLatitude,GPSLongitude, UploadDate, URL, Category, Description, Retention, SHA2, CreateDate) " +
+                string query_data = "INSERT INTO DATA (FileName, Camera,AgentID,GPSLatitude,GPSLongitude, UploadDate, URL, Category, Description, Retention, SHA2, CreateDate) " +
             "VALUES ('" + Path.GetFileNameWithoutExtension(saveFileName) + "', '" + currentVideoInfo.Camera?.Replace("'", "''") + "', '', '', '', " +
             "'" + createTime + "', '" + saveFilePath.Replace("'", "''") + "', '', '', '', '" + SHA2_value + "', '" + createTime + "')  ";
 
