@@ -261,6 +261,9 @@ namespace DPSecureApp
 
                         Device.DPB_Device_Icon.Source = new BitmapImage(new Uri(Productimagepath, UriKind.Relative));
                         Device.BtnEditEnName.IconData = Geometry.Parse(global_var.EditDevIconData);
+                        Device.BtnNotifiy.IconData = Geometry.Parse(global_var.InfoIconData);
+                        Device.BntBuzzer.IconData = Geometry.Parse(global_var.BuzzerIconData);
+                        Device.BtnWebcam.IconData = Geometry.Parse(global_var.WebcamIconData);
                         Device.DriveWebcamInfo = dpbInfo.camera.isWebcamMode ? true:false;
                         Device.DriveFirstDraw = true;
                         // The upgrade reminder is made visible only when the card is first

@@ -72,6 +72,7 @@ namespace DPSecureApp
         public WebCamTool(USBCamera.DPBInfo dpbInfo)
         {
             InitializeComponent();
+            lockBtn.IconData = Geometry.Parse(global_var.LockIconData);
 
             // The level meter is polled every 100 ms, giving about ten bar updates a second.
             GetPeakTimer.Interval = 100;   // 設定時間間隔

@@ -26,10 +26,13 @@ namespace DPSecureApp
         public PasswordEnter()
         {
             InitializeComponent();
-            // Both status and message areas start collapsed, so only the input shows until a check
-            // runs.
+            // The status, icon and message areas start collapsed, so only the input shows until a
+            // check runs. The icon is the error mark that a failed check shows.
             StatusFrame.Visibility = Visibility.Collapsed;
+            IconFrame.Visibility = Visibility.Collapsed;
             MsgFrame.Visibility = Visibility.Collapsed;
+            MsgIcon.Data = Geometry.Parse(global_var.CloseIconData);
+            MsgIcon.Fill = customBrush.ErrorRedBrush;
             Loaded += OnLoaded;
         }
 

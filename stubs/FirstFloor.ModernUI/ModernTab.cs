@@ -1,9 +1,11 @@
 // Stand-in for FirstFloor.ModernUI (not served): ModernTab, a strip of links (Links) above
 // (Layout Tab) or left of (Layout List) a ModernFrame that shows the page of SelectedSource.
+// The strip is dark, as the program's link colours (#ededed, #ceced2, #919191) are light.
 // Clicking a link selects its Source; every change of SelectedSource raises SelectedSourceChanged.
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 using FirstFloor.ModernUI.Presentation;
 
 namespace FirstFloor.ModernUI.Windows.Controls
@@ -24,7 +26,7 @@ namespace FirstFloor.ModernUI.Windows.Controls
             DependencyProperty.Register(nameof(Layout), typeof(TabLayout), typeof(ModernTab),
                 new PropertyMetadata(TabLayout.Tab, (d, e) => ((ModernTab)d).ApplyLayout()));
 
-        private readonly StackPanel strip = new StackPanel();
+        private readonly StackPanel strip = new StackPanel { Background = new SolidColorBrush(Color.FromRgb(0x33, 0x33, 0x33)) };
         private readonly ModernFrame frame = new ModernFrame();
 
         public ModernTab()

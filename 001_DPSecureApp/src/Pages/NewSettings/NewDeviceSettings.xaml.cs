@@ -33,6 +33,7 @@ namespace DPSecureApp.Pages.NewSettings
         public NewDeviceSettings()
         {
             InitializeComponent();
+            BtnNotifiy.IconData = System.Windows.Media.Geometry.Parse(global_var.InfoIconData);
         }
 
         /// <summary>

@@ -34,6 +34,7 @@ namespace DPSecureApp.Pages.NewSettings
         public NewVideoSettings()
         {
             InitializeComponent();
+            BtnNotifiy.IconData = System.Windows.Media.Geometry.Parse(global_var.InfoIconData);
         }
         #endregion
 

@@ -59,6 +59,7 @@ namespace DPSecureApp.Pages.NewTools
         public NewFWUpgrade()
         {
             InitializeComponent();
+            BtnWhatNew.IconData = Geometry.Parse(global_var.ReleaseNoteIconData);
             UpgradeBtn.IsEnabled = false;
             initFwUpgradeCountDownTimer();
             bInitial = true;
