@@ -36,6 +36,7 @@ namespace DPSecureApp.Pages.NewSettings
         public NewVideoSettings()
         {
             InitializeComponent();
+            BtnNotifiy.IconData = System.Windows.Media.Geometry.Parse(global_var.InfoIconData);
         }
         #endregion
 
