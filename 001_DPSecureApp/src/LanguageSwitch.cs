@@ -5,7 +5,8 @@ namespace DPSecureApp
 {
     /// <summary>
     /// The languages of the title link strLanguage (one per strLang_* resource) and the switch to
-    /// one of them. Only the neutral resources ship, so every text falls back to them.
+    /// one of them. Each language but English has its Resources.xx-XX.resx; a text missing there
+    /// falls back to the neutral (English) one.
     /// </summary>
     public static class LanguageSwitch
     {

@@ -53,7 +53,9 @@ namespace DPSecureApp.Tests
                 Assert.Equal("de-DE", global_var.UserLanguage);
                 Assert.Equal("de-DE", Resources.Resources.Culture.Name);
                 Assert.Equal(new[] { true, true, false, true }, global_var.resx_update);
-                // Only the neutral resources ship: the texts fall back to them.
+                // The culture's own texts; a culture with no file of its own falls back to English.
+                Assert.NotEqual("Language", Resources.Resources.strLanguage);
+                LanguageSwitch.Select("sv-SE");
                 Assert.Equal("Language", Resources.Resources.strLanguage);
             }
             finally
