@@ -1158,13 +1158,14 @@ namespace DPSecureApp
             if (webcamAskDialog.ShowDialog().Value)
             {
                 WebcamSwitchingFrame.Visibility = Visibility.Visible;
+                USBCamera.DPBInfo dpbInfo = null;
                 try
                 {
-                    USBCamera.DPBInfo dpbInfo = USBCamera.CamerasList.ToList().FirstOrDefault(dpb => dpb.camera.uuid == dvcSN);
+                    dpbInfo = USBCamera.CamerasList.ToList().FirstOrDefault(dpb => dpb.camera.uuid == dvcSN);
                     if (dpbInfo != null)
                     {
-                        // The flag is not cleared if SetWebcamMode throws; the catch block below
-                        // only marks the UI as an error.
+                        // If SetWebcamMode throws, the catch block below clears the flag and marks
+                        // the UI as an error.
                         dpbInfo.status.isSwitchingToWebcam = true;
                         webcamDialog.UpdateWebCamDialogUI = WebCamDialog.Webcam_Switching_Status.WAITING;
                         bool result = await Task.Factory.StartNew<bool>(() =>
@@ -1200,6 +1201,7 @@ namespace DPSecureApp
                 }
                 catch
                 {
+                    if (dpbInfo != null) dpbInfo.status.isSwitchingToWebcam = false;
                     webcamDialog.UpdateWebCamDialogUI = WebCamDialog.Webcam_Switching_Status.ERR;
                     var eventParameters = new Dictionary<string, object>
                     {

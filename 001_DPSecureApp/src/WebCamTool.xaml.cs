@@ -284,10 +284,10 @@ namespace DPSecureApp
         }
 
         /// <summary>
-        /// async void: exceptions thrown after the first await are not seen by the caller's
+        /// The caller awaits the returned task, so a device that cannot be opened reaches its
         /// try/catch.
         /// </summary>
-        private async void getPeakValue(string ID)
+        private async Task getPeakValue(string ID)
         {
             using (var enumerator = new MMDeviceEnumerator())
             {
@@ -499,10 +499,10 @@ namespace DPSecureApp
             if (USBCamera.selectCamera.WaveInDeviceIndex == -1) return;
             videoSource = new AForge.Video.DirectShow.VideoCaptureDevice(USBCamera.selectCamera.MonikerString);
             videoSource.NewFrame += new AForge.Video.NewFrameEventHandler(videoSource_NewFrame);
-            videoSource.Start();
-            // Set after Start. The first frame clears it, and if none arrives within 3 s the
+            // Set before Start, so the first frame can clear it; if none arrives within 3 s the
             // occupied hint is shown.
             isWebcamBeOccupied = true;
+            videoSource.Start();
             await Task.Delay(3000);
             if (isWebcamBeOccupied) webcamBeOccupiedHint.Visibility = Visibility.Visible;
         }
@@ -513,7 +513,7 @@ namespace DPSecureApp
             SwitchToPanel(WEB_CAM_MODE_INDEX);
         }
 
-        private void BtnStartMicrophoneTest_Click(object sender, RoutedEventArgs e)
+        private async void BtnStartMicrophoneTest_Click(object sender, RoutedEventArgs e)
         {
             SwitchToPanel(MICROPHONE_TEST_MODE_INDEX);
 
@@ -525,7 +525,7 @@ namespace DPSecureApp
             try
             {
                 voiceRecorder.StartRecording();
-                getPeakValue(USBCamera.selectCamera.MicDeviceID);
+                await getPeakValue(USBCamera.selectCamera.MicDeviceID);
             }
             catch (Exception ex)
             {

@@ -172,7 +172,7 @@ namespace DPSecureApp.Content
                 // This handler runs on the UI thread after the 3-second delay, sets the initial
                 // tab colours, and clears the busy flag so the tab control can be re-enabled on
                 // the next layout pass.
-                StatusLink.DisplayNameColor = "#";
+                StatusLink.DisplayNameColor = "Black";
                 SettingLink.DisplayNameColor = "#ededed";
                 ToolsLink.DisplayNameColor = "#ededed";
                 FileLink.DisplayNameColor = "#ededed";

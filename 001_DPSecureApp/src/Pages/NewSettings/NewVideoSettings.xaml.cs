@@ -180,6 +180,7 @@ namespace DPSecureApp.Pages.NewSettings
             VideoLength.SelectedIndex = -1;
             VideoBufferLen.SelectedIndex = -1;
             VideoEIS.SelectedIndex = -1;
+            EISAuto.Visibility = Visibility.Collapsed;
 
             AutoModePanel.Visibility = Visibility.Collapsed;
 
@@ -399,6 +400,7 @@ namespace DPSecureApp.Pages.NewSettings
         {
             isUpdate = false;
             InitAllChecked();
+            isPowerSavingMode = false;
 
             if (USBCamera.CamerasList.Count <= 0 || USBCamera.selectCamera.dpbInfo == null)
                 return;
