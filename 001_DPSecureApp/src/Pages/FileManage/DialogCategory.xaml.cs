@@ -23,8 +23,8 @@ namespace DPSecureApp.Pages.FileManage
         /// </summary>
         private DatabaseStructure DB = new DatabaseStructure();
         /// <summary>
-        /// False while the name holds a character not allowed in file names; addItem then adds
-        /// nothing yet still returns true.
+        /// False while the name holds a character not allowed in file names; addItem and updateItem
+        /// then change nothing and return false, so the dialog stays open.
         /// </summary>
         private bool isCategoryNameValid = true;
         public DialogCategory()
@@ -109,7 +109,7 @@ namespace DPSecureApp.Pages.FileManage
                 allCategory.Items.Add(CateBox.Text);
                 CateBox.Text = "";
             }
-            return true;
+            return isCategoryNameValid;
         }
 
         /// <summary>
@@ -123,6 +123,11 @@ namespace DPSecureApp.Pages.FileManage
             List<string> dataURL = new List<string>();
 
             string newCategoryItemName = CateBox.Text;
+            // An empty name or one marked invalid keeps the dialog open, as in addItem.
+            if (newCategoryItemName == "" || !isCategoryNameValid)
+            {
+                return false;
+            }
             // If the same Category name exist, show alret and return
             if (allCategory.Items.Contains(CateBox.Text))
             {
@@ -165,16 +170,16 @@ namespace DPSecureApp.Pages.FileManage
             while (rdr.Read())
             {
                 string newCategoryList = rdr["CATEGORY"].ToString();
-                // When the lengths are equal the record holds only this category and takes the
-                // whole new name; otherwise every occurrence is replaced, including inside longer
-                // names.
-                if (newCategoryList.Length == currentCategoryItemName.Length)
+                // A record holding only this category takes the whole new name; in a comma-separated
+                // list only the entries equal to it are renamed, so a longer name that contains it
+                // (or one LIKE matched regardless of case) keeps its text.
+                if (newCategoryList == currentCategoryItemName)
                 {
                     newCategoryList = newCategoryItemName;
                 }
                 else
                 {
-                    newCategoryList = newCategoryList.Replace(currentCategoryItemName, newCategoryItemName);
+                    newCategoryList = string.Join(",", Array.ConvertAll(newCategoryList.Split(','), name => name.Trim() == currentCategoryItemName ? name.Replace(currentCategoryItemName, newCategoryItemName) : name));
                 }
                 dataCategory.Add(newCategoryList);
                 dataCamera.Add(rdr["CAMERA"].ToString());

@@ -43,8 +43,8 @@ namespace DPSecureApp.Pages.FileManage
         }
 
         /// <summary>
-        /// Returns false to keep the dialog open after a warning; returns true when the owner was
-        /// added, and also when the name is marked invalid, in which case nothing is added.
+        /// Returns false to keep the dialog open after a warning or while the name is marked
+        /// invalid; returns true when the owner was added.
         /// </summary>
         public bool addItem(ListBox allOwner)
         {
@@ -118,12 +118,12 @@ namespace DPSecureApp.Pages.FileManage
                     OwnerBox.Text = "";
                 }
             }
-            return true;
+            return isOwnerNameValid;
         }
 
         /// <summary>
         /// Renames the selected owner everywhere: the owner table, the shared query list, the
-        /// AgentID of recordings that contain the name, and the list box. Requires a selected item,
+        /// AgentID of recordings that hold the name, and the list box. Requires a selected item,
         /// since SelectedItem is dereferenced right away.
         /// </summary>
         public bool updateItem(ListBox allOwner)
@@ -136,6 +136,11 @@ namespace DPSecureApp.Pages.FileManage
 
             Console.WriteLine("selectItemOwner = {0}, modifyOwnerName = {1}", selectItemOwner, modifyOwnerName);
             
+            // An empty name or one marked invalid keeps the dialog open, as in addItem.
+            if (modifyOwnerName == "" || !isOwnerNameValid)
+            {
+                return false;
+            }
             // Keeping the old name unchanged also counts as a duplicate, because the selected item
             // itself is in the list.
             if (allOwner.Items.Contains(OwnerBox.Text))
@@ -187,18 +192,17 @@ namespace DPSecureApp.Pages.FileManage
                 while (reader.Read())
                 {
                     string AgentID = reader["AgentID"].ToString();
-                    // A LIKE match of the same length can only be the whole value, so it is
-                    // replaced outright.
-                    if (AgentID.Length == selectItemOwner.Length) // equal
+                    // An AgentID holding only this owner is replaced outright.
+                    if (AgentID == selectItemOwner) // equal
                     {
                         AgentID = modifyOwnerName;
                     }
                     else // not equal
                     {
-                        // A longer AgentID keeps its other text and has every occurrence of the
-                        // old name replaced; for example, with "Al" renamed to "Bob", "Al,Ann"
-                        // becomes "Bob,Ann".
-                        AgentID = AgentID.Replace(selectItemOwner, modifyOwnerName);
+                        // In a comma-separated AgentID only the entries equal to the old name are
+                        // renamed; for example, with "Al" renamed to "Bob", "Al,Ann,Alan" becomes
+                        // "Bob,Ann,Alan".
+                        AgentID = string.Join(",", Array.ConvertAll(AgentID.Split(','), name => name.Trim() == selectItemOwner ? name.Replace(selectItemOwner, modifyOwnerName) : name));
                     }
                     AgentID_List.Add(AgentID);
                     Camera_List.Add(reader["CAMERA"].ToString());

@@ -87,7 +87,7 @@ namespace DPSecureApp.Pages.FileManage
         private MediaCabinetContent mediaCabinetContent;
         private bool restoreFromMinimized = false;
 
-        private GPSInfo gpsInfo;
+        private GPSInfo gpsInfo = new GPSInfo();
         private DatabaseStructure DB = new DatabaseStructure();
         private bool isWebBrowserLoaded = false;
 
@@ -629,15 +629,17 @@ namespace DPSecureApp.Pages.FileManage
                         process.Start();
                         process.WaitForExit();// Waits here for the process to exit.
 
-                        dialogInfo.Close();
                         string VCRedistVersion = VCRedistInstalledVersion();
                         if (VCRedistVersion == VCRedistNotInstall)
                         {
                             DPSecureApp.global_var.isSupportJavaScriptApi = false;
+                            dialogInfo.Close();
                             ShowInstallFailResult();
                             return;
                         }
                         await InitializeFireFox(VCRedistVersion);
+                        // Closed only now, so the caller's ShowDialog returns with the browser set up.
+                        dialogInfo.Close();
                     }
                     catch (Exception)
                     {
@@ -1268,8 +1270,9 @@ namespace DPSecureApp.Pages.FileManage
                     // is 0:01:30.500, which gives 90 500 again. Whole days are not counted.
                     SetProgressBarMaximum(((time.Hours * 60 * 60) + (time.Minutes * 60) + time.Seconds) * 1000 + time.Milliseconds);
                     videoTimeProgressBar.Value = 0;
-                    // The timer ticks once per frame; at 30 fps the interval is 33 ms.
-                    videoPlayTimer.Interval = System.TimeSpan.FromMilliseconds(1000 / vlcPlayer.MediaPlayer.Fps);
+                    // The timer ticks once per frame; at 30 fps the interval is 33 ms. While no
+                    // frame rate is known yet it ticks once a second.
+                    videoPlayTimer.Interval = System.TimeSpan.FromMilliseconds(vlcPlayer.MediaPlayer.Fps != 0 ? 1000 / vlcPlayer.MediaPlayer.Fps : 1000);
 
                     videoPlayTimer.Start();
                     vlcPlayer.Visibility = Visibility.Visible;
@@ -1445,6 +1448,8 @@ namespace DPSecureApp.Pages.FileManage
                 removeRowFocusFlag = true;
                 DG.SelectedItems.RemoveAt(remove_row_no_focus_indexs[i]);
             }
+            // Each removal's SelectionChanged returned at the flag with the grid disabled.
+            DG.IsEnabled = true;
 
             // If one row is left, it is selected explicitly and the selection handler runs so it
             // plays like a single click. Otherwise the viewer is cleared as for any
@@ -2161,6 +2166,9 @@ namespace DPSecureApp.Pages.FileManage
                     }
                 };
 
+                // The map events are detached while the cabinet is open, whichever click opened it,
+                // because its Closed handler attaches them again.
+                deInitialMapElement();
                 // The close flag makes Window_StateChanged and showThumbnail restore the state
                 // saved by the cabinet. Selection moves to the item that was last shown there.
                 mediaCabinetWnd.Closed += (o, ee) =>
@@ -2911,13 +2919,15 @@ namespace DPSecureApp.Pages.FileManage
         /// <summary>
         /// Files are deleted one at a time on the thread pool while the dialog shows a waiting
         /// state. DeleteVideo never awaits, so each StartNew task finishes only once that file is
-        /// gone. The reload happens later through bRefresh.
+        /// gone. The reload happens later through bRefresh, so the paths are taken from deleteList,
+        /// not from the grid's selection that the reload clears.
         /// </summary>
         private void DeleteBtn_Click(object sender, RoutedEventArgs e)
         {
             List<string> deleteList = new List<string>();
             deleteList.Clear();
             bool resDel = false;
+            bool deleted = true;
             foreach (var item in DG.SelectedItems)
             {
                 var newItem = item as VideoInfoTable;
@@ -2961,11 +2971,9 @@ namespace DPSecureApp.Pages.FileManage
                 btn_Cancel.Visibility = Visibility.Hidden;
                 msgDialog.MsgText.Text = DPSecureApp.Resources.Resources.Msg_Wait;
                 msgDialog.waitingButton_Click();
-                foreach (var item in DG.SelectedItems)
+                foreach (var selected_path in deleteList)
                 {
-                    var newItem = item as VideoInfoTable;
-                    var selected_path = newItem.URL;
-                    await Task.Factory.StartNew(() => DeleteVideo(selected_path));
+                    deleted &= await Task.Factory.StartNew(() => DeleteVideo(selected_path)).Unwrap();
                     fileCount += 1;
                 }
                 await Task.Delay(1000);
@@ -2976,11 +2984,14 @@ namespace DPSecureApp.Pages.FileManage
             dialog.ShowDialog();
             if (resDel)
             {
-                ShowResultDialog(DPSecureApp.Resources.Resources.strDelete, DPSecureApp.Resources.Resources.strSuccess, resDel);
+                ShowResultDialog(DPSecureApp.Resources.Resources.strDelete, deleted ? DPSecureApp.Resources.Resources.strSuccess : DPSecureApp.Resources.Resources.strFail, deleted);
             }
         }
 
-        private async Task DeleteVideo(string selectedPath)
+        /// <summary>
+        /// False when the file or its row could not be removed.
+        /// </summary>
+        private async Task<bool> DeleteVideo(string selectedPath)
         {
             try
             {
@@ -2990,12 +3001,14 @@ namespace DPSecureApp.Pages.FileManage
                 File.Delete(selectedPath);
                 DatabaseMethod.removeFile(selectedPath);
                 bRefresh = true;
+                return true;
             }
             catch (Exception ex)
             {
                 HandleException(ex);
                 var errorMessage = ex.Message;
                 DPSecureApp.global_var.GA4tracker.trackEventAsync(new Dictionary<string, object>() { { TrackingClasses_GA4.EventParameter.ExcFileManager, TrackingClasses_GA4.ExcFileManager.Delete + " " + errorMessage } }, TrackingClasses_GA4.EventName.Exception);
+                return false;
             }
         }
         /// <summary>
@@ -3034,6 +3047,7 @@ namespace DPSecureApp.Pages.FileManage
             dialog2.Buttons = new Button[] { };
             dialog2.SizeToContent = SizeToContent.WidthAndHeight;
             dialog2.Content = msgDialog;
+            bool exported = true;
             dialog2.Loaded += async (ss, ee) =>
             {
                 foreach (var item in DG.SelectedItems)
@@ -3042,7 +3056,7 @@ namespace DPSecureApp.Pages.FileManage
                     var fileName = newItem.FileName;
                     var camera = newItem.Camera;
                     var url = newItem.URL;
-                    await Task.Factory.StartNew(() => ExportVideo(fileName, url, outputPath, camera));
+                    exported &= await Task.Factory.StartNew(() => ExportVideo(fileName, url, outputPath, camera));
                 }
                 dialog2.DialogResult = true;
             };
@@ -3052,11 +3066,14 @@ namespace DPSecureApp.Pages.FileManage
                 DPSecureApp.global_var.GA4tracker.trackEventAsync(new Dictionary<string, object>() { { TrackingClasses_GA4.EventParameter.ClickEvent, TrackingClasses_GA4.Click.Export } }, TrackingClasses_GA4.EventName.FileManagerLayout);
                 dialog2.Close();
             }
-            ShowResultDialog(DPSecureApp.Resources.Resources.str_ExportVideo, DPSecureApp.Resources.Resources.strSuccess, true);
+            ShowResultDialog(DPSecureApp.Resources.Resources.str_ExportVideo, exported ? DPSecureApp.Resources.Resources.strSuccess : DPSecureApp.Resources.Resources.strFail, exported);
 
         }
 
-        private void ExportVideo(string fileName, string url, string dest, string camera)
+        /// <summary>
+        /// False when the file could not be copied.
+        /// </summary>
+        private bool ExportVideo(string fileName, string url, string dest, string camera)
         {
             try
             {
@@ -3067,12 +3084,14 @@ namespace DPSecureApp.Pages.FileManage
                 fileName += url.Substring(url.Length - 4, 4);
                 string outputFilePath = System.IO.Path.Combine(fileDest, fileName);
                 File.Copy(url, outputFilePath, true);
+                return true;
             }
             catch (Exception ex)
             {
                 HandleException(ex);
                 var errorMessage = ex.Message;
                 DPSecureApp.global_var.GA4tracker.trackEventAsync(new Dictionary<string, object>() { { TrackingClasses_GA4.EventParameter.ExcFileManager, TrackingClasses_GA4.ExcFileManager.Export + " " + errorMessage } }, TrackingClasses_GA4.EventName.Exception);
+                return false;
             }
         }
         #endregion End Of Funtion

@@ -276,6 +276,7 @@ namespace DPSecureApp.Pages.FileManage
 " });" +
                       "map.setOptions({clickableIcons: false, streetViewControl: false, mapTypeControl: false});" +
 "window.addEventListener('keydown', function(e) { " +
+"   if (e.key !== 'Escape') { return; }" +
 "   let jsObject = { " +
 "      Action: 'PressKey', " +
 "       Value: 'Escape'" +
