@@ -336,14 +336,15 @@ namespace DPSecureApp
         }
 
         /// <summary>
-        /// Runs on every layout pass. It turns the tools on or off from the busy flag and item
-        /// count, and rebuilds the list once when a refresh was requested.
+        /// Runs on every layout pass. It turns the tools on or off from the busy flag, item count
+        /// and progress ring, and rebuilds the list once when a refresh was requested.
         /// </summary>
         private void UserControl_LayoutUpdated_1(object sender, EventArgs e)
         {
             // This runs after RefreshUI on every layout pass, so it can enable panels that a
-            // layout disabled, for example PWDchangePanel in Normal_UI.
-            if (global_var.isDPBToolBusy || DeviceCombo.Items.Count == 0)
+            // layout disabled, for example PWDchangePanel in Normal_UI. While HiddenUI's progress
+            // ring turns, the list stays disabled until the layout index is applied.
+            if (global_var.isDPBToolBusy || DeviceCombo.Items.Count == 0 || ProgressRing.IsActive)
             {
                 isEnableUI(false);
             }
@@ -488,8 +489,8 @@ namespace DPSecureApp
         /// <summary>
         /// Shows the stop-backup panel while the selected camera's backup is running, and hides it
         /// again once the backup has ended. The visibility checks keep repeated calls from stacking
-        /// a second panel or a second polling loop. When the panel is hidden again, the device
-        /// selection is handled once more so the normal tools come back.
+        /// a second panel, and a new polling loop cancels the one before it. When the panel is
+        /// hidden again, the device selection is handled once more so the normal tools come back.
         /// </summary>
         private async void Backup_RefreshUI(bool isBusy)
         {
@@ -502,6 +503,9 @@ namespace DPSecureApp
                 BackupBusy.Children.Add(stopBackup);
                 BackupBusy.Visibility = Visibility.Visible;
 
+                // A loop started for an earlier panel is stopped before its token source is
+                // replaced.
+                cts.Cancel();
                 cts = new System.Threading.CancellationTokenSource();
                 var WaitTask = checkStop(cts);
                 // Task.Delay(-1, token) never completes by itself; it only ends when cts is
@@ -527,9 +531,9 @@ namespace DPSecureApp
 
         /// <summary>
         /// Polls the selected camera's backup status every 500 ms while the status is DoWork,
-        /// Wait or WaitStop. It returns on any other status or once cts is cancelled. The
-        /// camera is read once at the start, so a later change of selection does not change which
-        /// uuid is polled.
+        /// Wait or WaitStop. It returns on any other status, once the status entry is gone, or
+        /// once cts is cancelled. The camera is read once at the start, so a later change of
+        /// selection does not change which uuid is polled.
         /// </summary>
         async Task checkStop(System.Threading.CancellationTokenSource cts)
         {
@@ -557,9 +561,9 @@ namespace DPSecureApp
                             return;
                     }
                 }
-                // With no backup entry for this uuid, the token is cancelled so the next pass
-                // returns. That cancellation also ends the Task.Delay in Backup_RefreshUI.
-                cts.Cancel();
+                // With no backup entry for this uuid the backup has ended, so this returns as for
+                // any other status and Backup_RefreshUI hides the panel.
+                return;
             }
         }
     }

@@ -80,18 +80,18 @@ namespace DPSecureApp
                 // A correct password resets the failure count, so earlier wrong tries no longer
                 // count toward the limit.
                 camera.passwordErrorCnt = 0;
-                // The result of turning the password off is not checked. The success message
-                // depends only on the confirmation step.
-                await Task.Factory.StartNew<bool>(delegate ()
+                // The result is that of turning the password off: if the camera refuses, the
+                // failure text shows and the dialog stays open for another try.
+                fooResult = await Task.Factory.StartNew<bool>(delegate ()
                 {
                     return camera.TurnPasswordOff(password);
                 });
                 StatusFrame.Visibility = Visibility.Collapsed;
                 MsgFrame.Visibility = Visibility.Visible;
-                MsgText.Text = DPSecureApp.Resources.Resources.strPwdPass;
+                MsgText.Text = fooResult ? DPSecureApp.Resources.Resources.strPwdPass : DPSecureApp.Resources.Resources.strFail;
                 var myRGBColor = (Color)ColorConverter.ConvertFromString("#333333");
                 MsgText.Foreground = new SolidColorBrush(myRGBColor);
-                FinishResult = true;
+                FinishResult = fooResult;
             }
             else
             {
@@ -290,8 +290,9 @@ namespace DPSecureApp
                 }
 
                 // The disk is shown only after the password is cached and the wait text is up.
-                // FinishResult is set once this call has returned.
-                await Task.Factory.StartNew<bool>(delegate ()
+                // FinishResult is set once this call has returned; its result is returned, so a
+                // disk the camera does not show ends the dialog without opening it.
+                fooResult = await Task.Factory.StartNew<bool>(delegate ()
                 {
                     return dpbInfo.camera.SetDiskVisible(inputPWD, isWritable);
                 });

@@ -195,7 +195,7 @@ namespace DPSecureApp.Controls
             }
 
             // Clamping runs before the rebuild, so its colour update reaches the old buttons.
-            // RebuildSegments recolours the new ones but does not move the selector.
+            // RebuildSegments recolours the new ones and moves the selector to the new width.
             RebuildSegments();
         }
 
@@ -238,6 +238,10 @@ namespace DPSecureApp.Controls
                 if (newCollection != null)
                 {
                     newCollection.CollectionChanged += control.Segments_CollectionChanged;
+                    // The index is brought into the new collection's range, as the collection
+                    // handler does, so a shorter collection leaves no stale index behind.
+                    if (newCollection.Count > 0)
+                        control.SelectedIndex = Math.Max(0, Math.Min(control.SelectedIndex, newCollection.Count - 1));
                 }
 
                 // Setting Segments to null still leaves an empty collection. RebuildSegments reads
@@ -467,6 +471,7 @@ namespace DPSecureApp.Controls
 
                 UpdateSelectorSize();
                 UpdateSelection();
+                AnimateSelector();
             }
         }
 

@@ -67,8 +67,8 @@ namespace DPSecureApp.Pages.DPBTools
             MsgIcon.Visibility = Visibility.Visible;
             MsgIcon.EllipseStrokeThickness = 2;
             MsgIcon.IconData = System.Windows.Media.Geometry.Parse(global_var.CloseIconData);
-            // The fail state uses the close icon but keeps the same green brush as success.
-            MsgIcon.Foreground = System.Windows.Media.Brushes.Green;         
+            // The fail state uses the close icon in the error red.
+            MsgIcon.Foreground = customBrush.ErrorRedBrush;         
         }
 
         /// <summary>

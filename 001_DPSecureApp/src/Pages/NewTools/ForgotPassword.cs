@@ -89,11 +89,13 @@ namespace DPSecureApp.Pages.NewTools
                 };
                 btn_OK.Click += async (ss, ee) =>
                 {
-                    // isUpgrading is set here and cleared again before the reset runs, and once
+                    // isUpgrading is set here and cleared again once the reset has run, and once
                     // more after the whole flow.
                     dpbInfo.status.isUpgrading = true;
-                    // Buttons and the checkbox are disabled and hidden so the reset cannot be
-                    // started twice or cancelled mid-run.
+                    // Buttons and the checkbox are disabled and hidden, and the window cannot be
+                    // closed until a result is known, so the reset cannot be started twice or
+                    // cancelled mid-run.
+                    dialog.Closing += (sc, ec) => ec.Cancel = resetResult == 0;
                     btn_OK.IsEnabled = btn_Cancel.IsEnabled = false;
                     btn_OK.Visibility = btn_Cancel.Visibility = txtGrid.Visibility = Visibility.Hidden;
                     msgDialog.MsgText.Text = Resources.Resources.Msg_Wait;
@@ -102,12 +104,12 @@ namespace DPSecureApp.Pages.NewTools
                     if (isFastFormatAvailable)
                         completeFormat = !Convert.ToBoolean(quickformatCheckBox.SettingCheckboxTag);
 
-                    dpbInfo.status.isUpgrading = false;
                     // The reset runs off the UI thread so the wait animation keeps running.
                     bool success = await Task.Factory.StartNew(() =>
                     {
                         return dpbInfo.camera.ResetToFactory(completeFormat);
                     });
+                    dpbInfo.status.isUpgrading = false;
                     if (success)
                         resetResult = 1;
                     else

@@ -19,10 +19,9 @@ namespace DPSecureApp.Pages.NewTools
     public partial class NewDiskFormat : UserControl
     {
         /// <summary>
-        /// Set only by the OK and Cancel handlers in FormatDeviceDialog: 1 means the format
-        /// succeeded, -1 means it failed, and 0 means cancelled. It is not reset before the next
-        /// dialog opens, so closing the dialog another way leaves the previous run's value in
-        /// place.
+        /// Set by the OK and Cancel handlers in FormatDeviceDialog: 1 means the format
+        /// succeeded, -1 means it failed, and 0 means cancelled. It is reset to 0 each time the
+        /// dialog opens, so closing the dialog another way shows no result.
         /// </summary>
         private int formatResult;
         private ModernDialog startDialog = new ModernDialog();
@@ -227,6 +226,7 @@ namespace DPSecureApp.Pages.NewTools
             // This stays false for models without quick format. The checkbox grid is then never
             // attached, and a full format is always requested.
             bool isFastFormatAvailable = false;
+            formatResult = 0;
             // template start dialog
             ModernDialog dialog = new ModernDialog();
             MsgDialog msgDialog = new MsgDialog();
@@ -277,6 +277,8 @@ namespace DPSecureApp.Pages.NewTools
                 // isUpgrading stays set from here until the end of FormatDeviceDialog, covering
                 // both the result dialog and the tracking calls.
                 dpbInfo.status.isUpgrading = true;
+                // The window cannot be closed while the format runs, only once its result is known.
+                dialog.Closing += (sc, ec) => ec.Cancel = formatResult == 0;
                 btn_OK.IsEnabled = false;
                 btn_OK.Visibility = Visibility.Hidden;
                 btn_Cancel.IsEnabled = false;

@@ -468,8 +468,8 @@ namespace DPSecureApp.Pages.NewTools
                 string zipname = "";
                 if (!TryGetDeviceFWZipFileName(devModelname, ref zipname))
                 {
-                    // The upgrading flag and running countdown are left as they are on this
-                    // return.
+                    // Clearing the flag makes the next timer tick stop the countdown.
+                    dpbInfo.status.isUpgrading = false;
                     return -999;
                 }
                 var firmwarePath = @FirmwareManager.AppPath + "\\download\\" + zipname;

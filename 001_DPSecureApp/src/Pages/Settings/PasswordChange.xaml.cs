@@ -114,8 +114,10 @@ namespace DPSecureApp.Pages.Settings
             // In turn-on mode there is no old password to check, so this step counts as passed and
             // the flow goes straight to the new-password checks.
             bool isPasswordEqualToNew = false;
+            // The boxes are read on the UI thread, since the camera calls below run on the pool.
+            string oldPwd = OriginPWD.Password;
             if (!isEnableDecrypt)
-                isPasswordEqualToNew = await Task.Factory.StartNew(() => camera.ConfirmPassword(OriginPWD.Password)); //Need to confirm device
+                isPasswordEqualToNew = await Task.Factory.StartNew(() => camera.ConfirmPassword(oldPwd)); //Need to confirm device
             else
                 isPasswordEqualToNew = true;
 
@@ -185,10 +187,11 @@ namespace DPSecureApp.Pages.Settings
                         ConfirmPWD.BorderBrush = Brushes.White;
                         OriginPWD.BorderBrush = Brushes.White;
 
+                        string newPwd = NewPWD.Password;
                         if (!isEnableDecrypt)
-                            isPasswordEqualToNew = await Task.Factory.StartNew(() => camera.ChangePassword(OriginPWD.Password, NewPWD.Password)); //Change Pwd
+                            isPasswordEqualToNew = await Task.Factory.StartNew(() => camera.ChangePassword(oldPwd, newPwd)); //Change Pwd
                         else
-                            isPasswordEqualToNew = await Task.Factory.StartNew(() => camera.TurnPasswordOn(NewPWD.Password));
+                            isPasswordEqualToNew = await Task.Factory.StartNew(() => camera.TurnPasswordOn(newPwd));
                        
                         waitDialog.Close();
                         msgDialog.setResultIcon(isPasswordEqualToNew);

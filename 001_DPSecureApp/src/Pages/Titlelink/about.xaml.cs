@@ -65,28 +65,9 @@ namespace DPSecureApp.Pages.Titlelink
                 returnValue = false;
             else if (curToolVer != webToolBoxVersion)
             {
-                // Versions are compared as digit strings with the dots removed, scaled up to four
-                // digits when shorter: "2.1" gives 21, then 210, while "2.1.3" gives 213, then
-                // 2130.
-                int toolver = int.Parse(curToolVer.Replace(".", string.Empty));
-                // Values of 1000 or more are left as they are, so versions with different numbers
-                // of digits are not brought to the same scale.
-                if (toolver < 1000)
-                {
-                    toolver = toolver * 10;
-                }
-                // A web version with any non-digit other than a dot makes int.Parse throw.
-                int webver = int.Parse(webToolBoxVersion.Replace(".", string.Empty));
-                if (webver < 1000)
-                {
-                    webver = webver * 10;
-                }
-                if (webver > toolver)
-                {
-                    returnValue = true;
-                }
-                else
-                    returnValue = false;
+                // Versions are compared part by part as numbers, a missing part counting as 0, so
+                // "2.1" is newer than "2.0.5" and older than "2.1.3".
+                returnValue = FirmwareManager.UpdateVersionCompare(webToolBoxVersion, curToolVer);
             }
             else returnValue = false;
             if (!returnValue)
@@ -111,6 +92,7 @@ namespace DPSecureApp.Pages.Titlelink
             System.Diagnostics.Process p = new System.Diagnostics.Process();
             p.StartInfo.FileName = cur_path + @"\StatementText_DPBSecureAppWin.html";
             p.Start();
+            p.Dispose();
         }
     }
 }
