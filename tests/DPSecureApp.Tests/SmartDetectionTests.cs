@@ -110,9 +110,23 @@ namespace DPSecureApp.Tests
                     Assert.Equal(0, Cv2.CountNonZero(diff.Reshape(1)));
                 }
 
-                // A box reaching past the frame leaves the frame as it was.
+                // A box reaching past the frame blurs its part inside the frame.
                 frame.CopyTo(before);
                 VideoUtil.BlurConverter(frame, new Rect(140, 100, 50, 40));
+                using (Mat diff = new Mat())
+                {
+                    Cv2.Absdiff(frame, before, diff);
+                    using (Mat inside = diff[new Rect(140, 100, 20, 20)])
+                    {
+                        Assert.True(Cv2.Sum(inside).Val0 > 0);
+                        inside.SetTo(Scalar.All(0));
+                    }
+                    Assert.Equal(0, Cv2.CountNonZero(diff.Reshape(1)));
+                }
+
+                // A box wholly outside the frame leaves the frame as it was.
+                frame.CopyTo(before);
+                VideoUtil.BlurConverter(frame, new Rect(200, 150, 50, 40));
                 using (Mat diff = new Mat())
                 {
                     Cv2.Absdiff(frame, before, diff);

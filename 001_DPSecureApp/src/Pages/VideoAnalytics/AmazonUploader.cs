@@ -22,6 +22,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
 
         public bool createS3Client()
         {
+            s3Client?.Dispose();
             s3Client = new AmazonS3Client(bucketRegion);
             // The prefix is prepended on every call, so a second call on the same value nests it
             // again, e.g. "a/" becomes "FaceRecognition/FaceRecognition/a/".
@@ -64,7 +65,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
                 var FileTransferUtility = new TransferUtility(s3Client);
                 // Drops the last character of folderPath, which assumes it ends with "/"; an empty
                 // folderPath cannot reach here because the prefix is always added first.
-                FileTransferUtility.UploadDirectoryAsync(directoryPath, bucketName + "/" + folderPath.Remove(folderPath.Length - 1, 1));
+                FileTransferUtility.UploadDirectory(directoryPath, bucketName + "/" + folderPath.Remove(folderPath.Length - 1, 1));
                 return true;
             }
             catch (AmazonS3Exception)

@@ -56,6 +56,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
 
         private LibVLC _libVLC;
         private LibVLCSharp.Shared.MediaPlayer _mediaPlayer;
+        private VideoAnalyticsPanel parent;
         public static bool isOpen;
 
         public event EventHandler DataEventHandler;
@@ -75,6 +76,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
             dataList = dataTable;
             selectedIndex = comboboxIndex;
             this.objImageDataList = objImageDataList;
+            this.parent = parent;
 
             selectRange = new SelectRange
             {
@@ -241,6 +243,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
         /// </summary>
         private void FullScreenContent_Closing(object sender, CancelEventArgs e)
         {
+            UpdateThumbnailsWorker.RunWorkerCompleted -= UpdateThumbnails_RunWorkerCompleted;
             if (UpdateThumbnailsWorker.IsBusy)
             {
                 UpdateThumbnailsWorker.CancelAsync();
@@ -253,6 +256,9 @@ namespace DPSecureApp.Pages.VideoAnalytics
             DataEventHandler.Invoke(this, argument);
             vlcPlayer.MediaPlayer.Stop();
             vlcPlayer.Dispose();
+            _mediaPlayer.Dispose();
+            _libVLC.Dispose();
+            parent.DataEventHandler -= DataReceiver;
 
             videoPlayTimer.Stop();
         }
@@ -411,7 +417,17 @@ namespace DPSecureApp.Pages.VideoAnalytics
                 {
                     vlcPlayer.MediaPlayer.Play(media);
                 }
-                while (vlcPlayer.MediaPlayer.State != VLCState.Playing) { }
+                int stopTime = 0;
+                while (vlcPlayer.MediaPlayer.State != VLCState.Playing)
+                {
+                    if (vlcPlayer.MediaPlayer.State == VLCState.Error || stopTime > 1000)
+                    {
+                        vlcPlayer.MediaPlayer.Stop();
+                        return;
+                    }
+                    Thread.Sleep(50);
+                    stopTime += 50;
+                }
 
                 if (vlcPlayer.MediaPlayer.Fps != 0)
                 {
@@ -777,7 +793,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
 
         private void ShowSelectVideoBtn()
         {
-            // With a single clip, index 0 takes the second branch and shows Next even though no
+            // With a single clip, index 0 takes the second branch, where Next stays hidden as no
             // next clip exists.
             if (selectedIndex > 0 && selectedIndex < dataList.Count - 1)
             {
@@ -786,7 +802,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
             }
             else if (selectedIndex == 0)
             {
-                BtnNextVideo.Visibility = Visibility.Visible;
+                BtnNextVideo.Visibility = dataList.Count > 1 ? Visibility.Visible : Visibility.Hidden;
                 BtnPreviousVideo.Visibility = Visibility.Hidden;
             }
             else

@@ -176,6 +176,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
                     // A failed read yields null, so consumers must accept null items.
                     if (!capture.Read(frame))
                     {
+                        frame.Dispose();
                         cnt++;
                         yield return null;
                         continue;
@@ -204,7 +205,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
 
             try
             {
-                // Lookup errors are only logged here.
+                // Lookup errors are logged here and passed on to the caller.
                 graph = sess.graph.as_default();
                 imgTensor = graph.OperationByName("serving_default_input_tensor").outputs[0];
                 outputTensorArr = GetTensorOutput(graph);
@@ -212,6 +213,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                throw;
             }
 
             Mat copyFrame = frame.Clone();
@@ -294,6 +296,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
                 var outNames = dkNet.GetUnconnectedOutLayersNames();
                 var outs = outNames.Select(_ => new Mat()).ToArray();
                 dkNet.Forward(outs, outNames);
+                blob.Dispose();
 
                 /* Looping through all the predictions and extracting
                  * names, probabilities and bounding boxes.
@@ -338,6 +341,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
                 /* Applying the NMS algorithm to find which boxes 
                 to keep and which ones to suppress */
                 CvDnn.NMSBoxes(boxes, confidences, threshold, nmsThreshold, out var indices);
+                Array.ForEach(outs, output => output.Dispose());
                 // These indices refer to the boxes list, not to the rows of the output Mats.
                 return indices;
             }
@@ -396,6 +400,8 @@ namespace DPSecureApp.Pages.VideoAnalytics
                     var kernel_5 = Mat.FromPixelData(3, 3, MatType.CV_32FC1, sharpen5);
                     Cv2.Filter2D(dst_mat, sharpenDst, dst_mat.Type(), kernel_5, new OpenCvSharp.Point(0, 0));
                     OCRresult = GetPPOCRresult(sharpenDst);
+                    sharpenDst.Dispose();
+                    kernel_5.Dispose();
                 }
 
                 //try with Tesseract, first in colour, then in gray
@@ -434,7 +440,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
                         if (string.IsNullOrEmpty(OCRresult))
                         {
                             Mat grayMat = new Mat();
-                            Cv2.CvtColor(dst_mat, grayMat, ColorConversionCodes.RGB2GRAY, 0);
+                            Cv2.CvtColor(dst_mat, grayMat, ColorConversionCodes.BGR2GRAY, 0);
                             using (var img = TesseractOCR.Pix.Image.LoadFromMemory(grayMat.ToBytes()))
                             {
                                 using (var page = ocrEngine.Process(img, TesseractOCR.Enums.PageSegMode.SingleLine))
@@ -453,6 +459,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
                                     }
                                 }
                             }
+                            grayMat.Dispose();
                         }
                     }
                 }

@@ -88,6 +88,8 @@ namespace DPSecureApp.Pages.VideoAnalytics
         private bool isFirstLoad = true;
         private readonly int redactionItemsLimit = 10;
         private static string VCRedistNotInstall = "NONE";
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         public VideoAnalyticsPanel()
         {
@@ -508,7 +510,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
                 facePhotoList.IsEnabled = true;
                 NumOfItemsToRedact.Text = facePhotoList.SelectedItems.Count.ToString();
                 facePhotoList.SelectedIndex = prevIndex;
-                (facePhotoList.SelectedItem as PhotoGrid).SetOpacity();
+                (facePhotoList.SelectedItem as PhotoGrid)?.SetOpacity();
             }
             else
             {
@@ -971,7 +973,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
                         };
                     }
                 }
-                catch (Exception) { }
+                catch (Exception) { throw; }
             }
         }
 
@@ -1279,8 +1281,12 @@ namespace DPSecureApp.Pages.VideoAnalytics
         {
             if (res is FormattedPredictResult fm_res)
             {
-                System.Drawing.Bitmap image = BitmapConverter.ToBitmap(new Mat(frame, fm_res.Boundary));
-                BitmapSource imageSource = Imaging.CreateBitmapSourceFromHBitmap(image.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(fm_res.Boundary.Width, fm_res.Boundary.Height));
+                Mat crop = new Mat(frame, fm_res.Boundary);
+                System.Drawing.Bitmap image = BitmapConverter.ToBitmap(crop);
+                IntPtr hBitmap = image.GetHbitmap();
+                BitmapSource imageSource = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(fm_res.Boundary.Width, fm_res.Boundary.Height));
+                DeleteObject(hBitmap);
+                crop.Dispose();
                 imageSource.Freeze();
                 ExtractFrameInfo<T> imageData = new ExtractFrameInfo<T>()
                 {
@@ -1685,7 +1691,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
             ct.ThrowIfCancellationRequested();
             try
             {
-                string processedVideoPath = isAudioEnabled ? redactedVideoPath : savePath;
+                string processedVideoPath = isAudioEnabled && metaData.AudioData != null ? redactedVideoPath : savePath;
                 using (VideoCapture capture = new VideoCapture(currentVideoInfo.URL))
                 using (Process pipeProcess = new Process())
                 {
@@ -2149,10 +2155,13 @@ namespace DPSecureApp.Pages.VideoAnalytics
                     capture.Read(frame);
                     Cv2.Rectangle(frame, currentFaceInfo.Result.Boundary, OpenCvSharp.Scalar.Aqua, 2);
 
-                    BitmapSource bitmapSource = ConvertMatToBitmapSource(BitmapConverter.ToBitmap(frame));
+                    System.Drawing.Bitmap bitmap = BitmapConverter.ToBitmap(frame);
+                    BitmapSource bitmapSource = ConvertMatToBitmapSource(bitmap);
+                    bitmap.Dispose();
 
                     ImageBox.Source = bitmapSource;
                     currentFaceInfo.OriginImage = BitmapConverter.ToBitmap(frame);
+                    frame.Dispose();
                 }
                 NoSelectedFaceText.Visibility = Visibility.Hidden;
 
@@ -2185,9 +2194,12 @@ namespace DPSecureApp.Pages.VideoAnalytics
                     capture.Read(frame);
                     Cv2.Rectangle(frame, currentPlateInfo.Result.Boundary, OpenCvSharp.Scalar.Aqua, 2);
 
-                    BitmapSource bitmapSource = ConvertMatToBitmapSource(BitmapConverter.ToBitmap(frame));
+                    System.Drawing.Bitmap bitmap = BitmapConverter.ToBitmap(frame);
+                    BitmapSource bitmapSource = ConvertMatToBitmapSource(bitmap);
+                    bitmap.Dispose();
                     ImageBox.Source = bitmapSource;
                     currentPlateInfo.OriginImage = BitmapConverter.ToBitmap(frame);
+                    frame.Dispose();
                 }
                 NoSelectedLPText.Visibility = Visibility.Hidden;
             }
@@ -2233,7 +2245,9 @@ namespace DPSecureApp.Pages.VideoAnalytics
 
         private BitmapSource ConvertMatToBitmapSource(System.Drawing.Bitmap bitmatImg)
         {
-            BitmapSource bitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bitmatImg.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(bitmatImg.Width, bitmatImg.Height));
+            IntPtr hBitmap = bitmatImg.GetHbitmap();
+            BitmapSource bitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(bitmatImg.Width, bitmatImg.Height));
+            DeleteObject(hBitmap);
             return bitmapSource;
         }
 

@@ -17,6 +17,8 @@ namespace DPSecureApp.Pages.VideoAnalytics.Utility
         {
             try
             {
+                // A box reaching past the frame edge is cut to the part inside the frame.
+                boxes &= new Rect(0, 0, frame.Width, frame.Height);
                 // This Mat is a view onto frame's pixels, so the blur writes straight into the
                 // source image.
                 Mat mask = new Mat(frame, boxes);
@@ -29,11 +31,12 @@ namespace DPSecureApp.Pages.VideoAnalytics.Utility
                 Mat subImg = frame.SubMat(boxes.Y, (boxes.Y + boxes.Height), boxes.X, (boxes.X + boxes.Width));
                 mask.CopyTo(subImg);
                 mask.Dispose();
+                subImg.Dispose();
                 return frame;
             }
             catch (Exception exp)
             {
-                // A box outside the frame bounds throws here, and the frame comes back unblurred.
+                // A box wholly outside the frame throws here, and the frame comes back unchanged.
                 Console.WriteLine(exp.Message);
                 return frame;
             }
