@@ -65,9 +65,27 @@ namespace DPSecureApp.Pages.Titlelink
                 returnValue = false;
             else if (curToolVer != webToolBoxVersion)
             {
-                // Versions are compared part by part as numbers, a missing part counting as 0, so
-                // "2.1" is newer than "2.0.5" and older than "2.1.3".
-                returnValue = FirmwareManager.UpdateVersionCompare(webToolBoxVersion, curToolVer);
+                // Versions are compared as digit strings with the dots removed, filled up to four
+                // digits when shorter: "2.1" gives 2100, "2.0.5" gives 2050 and "2.1.3" gives
+                // 2130, so both sides are on the same scale.
+                int toolver = int.Parse(curToolVer.Replace(".", string.Empty).PadRight(4, '0'));
+                // Only a version starting with 0 stays below 1000 here.
+                if (toolver < 1000)
+                {
+                    toolver = toolver * 10;
+                }
+                // A web version with any non-digit other than a dot makes int.Parse throw.
+                int webver = int.Parse(webToolBoxVersion.Replace(".", string.Empty).PadRight(4, '0'));
+                if (webver < 1000)
+                {
+                    webver = webver * 10;
+                }
+                if (webver > toolver)
+                {
+                    returnValue = true;
+                }
+                else
+                    returnValue = false;
             }
             else returnValue = false;
             if (!returnValue)
