@@ -85,6 +85,9 @@ namespace VelvoVia
                         if (BitConverter.IsLittleEndian) { Array.Reverse(longbyteData); }
                         size = BitConverter.ToInt64(longbyteData, 0);
                         Array.Reverse(longbyteData);
+                        // A zero or negative extended size would not move the walk forward, so
+                        // the walk stops here.
+                        if (size <= 0) { return false; }
                     }
 
                     fs.Seek(location + 4, SeekOrigin.Begin);
@@ -149,7 +152,7 @@ namespace VelvoVia
                 }
             } while (location < fs.Length);
 
-            if (!(location < fs.Length))
+            if (location > fs.Length)
             {
                 return false;
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using VelvoVia;
 using Xunit;
 
@@ -87,6 +88,15 @@ namespace DPSecureApp.Tests
             GalraBex meta = new GalraBex();
             meta.ParseMetaData(path);
 
+            Assert.Equal("Officer 7", meta.AgentID);
+            Assert.Equal(string.Empty, meta.Category);
+
+            // The 64-bit size marker with an extended size of 0: the walk stops there too, and
+            // a hang fails the wait instead of blocking the run.
+            byte[] zero64 = { 0, 0, 0, 1, (byte)'F', (byte)'R', (byte)'E', (byte)'E', 0, 0, 0, 0, 0, 0, 0, 0 };
+            path = WriteMp4(NewFolder(), "b.MP4", Field("USER", Text("Officer 7")), zero64, Field("CATE", Text("Traffic")));
+            meta = new GalraBex();
+            Assert.True(Task.Run(() => meta.ParseMetaData(path)).Wait(10000));
             Assert.Equal("Officer 7", meta.AgentID);
             Assert.Equal(string.Empty, meta.Category);
         }

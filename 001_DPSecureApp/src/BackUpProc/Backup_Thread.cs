@@ -72,13 +72,13 @@ namespace DPSecureApp.BackUpProc
         /// returns BackUpProc_None while a key is present, so the entry must be removed before the
         /// same device can be backed up again.
         /// </summary>
-        public static readonly SortedDictionary<string, BackUp_DeviceInfo> macAddressToDeviceInfo = new SortedDictionary<string, BackUp_DeviceInfo>();
+        public static readonly ConcurrentDictionary<string, BackUp_DeviceInfo> macAddressToDeviceInfo = new ConcurrentDictionary<string, BackUp_DeviceInfo>();
 
         #endregion Static member
 
         #region Remove DeviceInfo from MacAddress2DeviceInfo dictionary
         /// <summary>
-        /// Returns false on a null address instead of letting SortedDictionary throw; an unknown
+        /// Returns false on a null address instead of letting ConcurrentDictionary throw; an unknown
         /// address also returns false.
         /// </summary>
         public static bool RemoveDeviceInfo(string macAddress)
@@ -87,7 +87,7 @@ namespace DPSecureApp.BackUpProc
             {
                 return false;
             }
-            return macAddressToDeviceInfo.Remove(macAddress);
+            return macAddressToDeviceInfo.TryRemove(macAddress, out _);
         }
 
         #endregion Remove DeviceInfo from MacAddress2DeviceInfo dictionary
@@ -150,8 +150,8 @@ namespace DPSecureApp.BackUpProc
             int bufferSize = 1024 * 1024;
             // OpenOrCreate does not truncate, but the SetLength below sizes an existing file to
             // the source length, so leftover bytes from a longer earlier copy do not remain.
-            FileStream fileStreamWrite = new FileStream(outputFilePath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite);
-            FileStream fileStreamRead = new FileStream(inputFilePath, FileMode.Open, FileAccess.Read);  //一样的读取模式 
+            using FileStream fileStreamWrite = new FileStream(outputFilePath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite);
+            using FileStream fileStreamRead = new FileStream(inputFilePath, FileMode.Open, FileAccess.Read);  //一样的读取模式 
             // Pre-sizing reserves the full length at once, so a full disk usually fails here,
             // before any data is copied.
             fileStreamWrite.SetLength(fileStreamRead.Length);
@@ -461,7 +461,8 @@ namespace DPSecureApp.BackUpProc
         /// <summary>
         /// Runs one device's backup. It proceeds only if this MAC is at the head of
         /// deviceWaitingList. Otherwise a device still in Wait or DoWork returns WaitLine so it can
-        /// be tried again later, and other statuses go on to copy anyway.
+        /// be tried again later, a device stopped while waiting returns Stop, and other statuses go
+        /// on to copy anyway.
         /// </summary>
         public static BackupThreadPoolStatus ThreadBackup(object param)
         {
@@ -498,6 +499,11 @@ namespace DPSecureApp.BackUpProc
                     {
                         deviceInfo.ThreadPoolStatus = BackupThreadPoolStatus.BackupThreadWaitLine;
                         return BackupThreadPoolStatus.BackupThreadWaitLine;
+                    }
+                    if (status == BackupProcStatus.BackUpProc_Stop)
+                    {
+                        deviceInfo.ThreadPoolStatus = BackupThreadPoolStatus.BackupThreadStop;
+                        return BackupThreadPoolStatus.BackupThreadStop;
                     }
                 }
             }
@@ -596,7 +602,7 @@ namespace DPSecureApp.BackUpProc
                             // Integer percentage of bytes, e.g. 250 MB done of 1000 MB gives 25.
                             // TotalCapacity is never 0 here, because a device with files is only
                             // queued with nonzero folder sizes counted. A zero total would throw
-                            // DivideByZeroException into the outer catch, which only logs it.
+                            // DivideByZeroException into the outer catch, which ends with Err.
                             deviceInfo.Progress = deviceInfo.CompleteCapacity * 100 / deviceInfo.TotalCapacity;
                             Console.WriteLine(String.Format("{0} {1} : {2} File Exist, item = {3}", fileTypeLog, deviceInfo.CompleteFileNum, macAddress, item));
                         }
@@ -711,6 +717,9 @@ namespace DPSecureApp.BackUpProc
                     catch (Exception ex)
                     {
                         Console.WriteLine("{0}  FileInfo Exception : {1}", fileTypeLog, ex.Message);
+                        deviceInfo.Status = BackupProcStatus.BackUpProc_Err;
+                        backupStaus = BackupThreadPoolStatus.BackupThreadError;
+                        return false;
                     }
                 }
 
@@ -742,6 +751,7 @@ namespace DPSecureApp.BackUpProc
             dynamic fso = Activator.CreateInstance(fsoType);
             dynamic objfolder = fsoType.InvokeMember("GetFolder", BindingFlags.InvokeMethod, null, fso, new object[] { folder });
             long size = Convert.ToInt64(fsoType.InvokeMember("Size", BindingFlags.GetProperty, null, objfolder, null));
+            Marshal.ReleaseComObject(objfolder);
             Marshal.ReleaseComObject(fso);
             return size;
         }
@@ -756,10 +766,10 @@ namespace DPSecureApp.BackUpProc
         {
             String path = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 
-            SHA256 SHA2 = SHA256.Create();
+            using SHA256 SHA2 = SHA256.Create();
             try
             {
-                FileStream fileCheckSum = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+                using FileStream fileCheckSum = new FileStream(filePath, FileMode.Open, FileAccess.Read);
 
                 fileCheckSum.Position = 0;
                 string SHA2string = BitConverter.ToString(SHA2.ComputeHash(fileCheckSum)).Replace("-", string.Empty);

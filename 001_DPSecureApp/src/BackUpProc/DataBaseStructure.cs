@@ -64,7 +64,7 @@ namespace DPSecureApp.BackUpProc
         {
             SQLiteConnection conn = OpenConn(Database);
 
-            SQLiteCommand DBCommand = new SQLiteCommand(SqlSelectString, conn);
+            using SQLiteCommand DBCommand = new SQLiteCommand(SqlSelectString, conn);
             if (parameters != null)
                 DBCommand.Parameters.AddRange(parameters);
             SQLiteTransaction myTransaction = conn.BeginTransaction();
@@ -79,7 +79,7 @@ namespace DPSecureApp.BackUpProc
             {
                 HandleException(e);
                 myTransaction.Rollback();
-                // After a failure the connection is not closed here.
+                conn.Close();
                 throw e;
             }
 
@@ -101,7 +101,7 @@ namespace DPSecureApp.BackUpProc
             int result = -1;
 
             SQLiteConnection conn = OpenConn(Database);
-            SQLiteCommand DBCommand = new SQLiteCommand(SqlSelectString, conn);
+            using SQLiteCommand DBCommand = new SQLiteCommand(SqlSelectString, conn);
             if (parameters != null)
                 DBCommand.Parameters.AddRange(parameters);
             SQLiteTransaction myTransaction = conn.BeginTransaction();
@@ -116,6 +116,7 @@ namespace DPSecureApp.BackUpProc
             {
                 HandleException(e);
                 myTransaction.Rollback();
+                conn.Close();
                 throw e;
             }
 
@@ -130,7 +131,7 @@ namespace DPSecureApp.BackUpProc
 
         /// <summary>
         /// The transaction is committed before the caller reads, and the connection stays open for
-        /// the returned reader; it returns null if the transaction cannot start.
+        /// the returned reader and closes with it; it returns null if the transaction cannot start.
         /// </summary>
         public SQLiteDataReader SQLiteCmdResultData(String Database, String SqlSelectString)
         {
@@ -148,6 +149,7 @@ namespace DPSecureApp.BackUpProc
             {
                 HandleException(e);
                 Console.WriteLine("2.NONONONONONONO");
+                conn.Close();
                 return null;
             }
             
@@ -155,7 +157,7 @@ namespace DPSecureApp.BackUpProc
             try
             {
                 DBCommand.Transaction = myTransaction;
-                SQLiteDataReader queryResult = DBCommand.ExecuteReader();
+                SQLiteDataReader queryResult = DBCommand.ExecuteReader(CommandBehavior.CloseConnection);
                 myTransaction.Commit();
                 return queryResult;
             }
@@ -163,6 +165,7 @@ namespace DPSecureApp.BackUpProc
             {
                 HandleException(e);
                 myTransaction.Rollback();
+                conn.Close();
                 throw e;
             }
         }
