@@ -1283,9 +1283,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
             {
                 Mat crop = new Mat(frame, fm_res.Boundary);
                 System.Drawing.Bitmap image = BitmapConverter.ToBitmap(crop);
-                IntPtr hBitmap = image.GetHbitmap();
-                BitmapSource imageSource = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(fm_res.Boundary.Width, fm_res.Boundary.Height));
-                DeleteObject(hBitmap);
+                BitmapSource imageSource = ConvertMatToBitmapSource(image);
                 crop.Dispose();
                 imageSource.Freeze();
                 ExtractFrameInfo<T> imageData = new ExtractFrameInfo<T>()
