@@ -157,7 +157,7 @@ namespace DPSecureApp.Tests
                 Assert.Equal(new List<double> { -10000, -121.25, -121.5, -10000, -122 }, info.longitude);
                 Assert.True(GPS.GPS.isEqualAbs10K(info.latitude[3]));
 
-                // No hemisphere, no track (as GalraBex); no udta, no track.
+                // No hemisphere, no track (as VideoMetaData); no udta, no track.
                 string noHemisphere = MetaDataTests.WriteMp4(folder, "nohemi.MP4", MetaDataTests.Field("VGPS", MetaDataTests.Gps(25.5f, 121.25f)));
                 Assert.Empty(new GPS.GPS(new VideoInfoTable { URL = noHemisphere }).gpsInfo.latitude);
                 Assert.Empty(new GPS.GPS(new VideoInfoTable { URL = Path.Combine(folder, "missing.MP4") }).gpsInfo.Segments);

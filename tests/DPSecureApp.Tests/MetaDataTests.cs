@@ -23,7 +23,7 @@ namespace DPSecureApp.Tests
         }
 
         // A udta field: the camera's fields carry a 4-byte text header (length, language) before
-        // the value, which GalraBex skips.
+        // the value, which VideoMetaData skips.
         public static byte[] Field(string type, byte[] value) => Atom(type, new byte[4], value);
 
         public static byte[] Text(string s) => Encoding.ASCII.GetBytes(s + "\0");
@@ -52,7 +52,7 @@ namespace DPSecureApp.Tests
                 Field("VGPS", Gps(25.5f, 121.25f)), Field("SGPS", Text("SW")), Field("CATE", Text("Traffic")),
                 Field("USER", Text("Officer 7")), Field("SNSN", Text("SN0001")), Field("FLAG", new byte[] { 10 }));
 
-            GalraBex meta = new GalraBex();
+            VideoMetaData meta = new VideoMetaData();
             meta.ParseMetaData(path);
 
             Assert.Equal("-" + 25.5f.ToString(), meta.GPSLatitude);
@@ -67,7 +67,7 @@ namespace DPSecureApp.Tests
         public void ParseMetaData_MissingUdtaLeavesEverythingEmptyAndClearsTheLastFile()
         {
             string folder = NewFolder();
-            GalraBex meta = new GalraBex();
+            VideoMetaData meta = new VideoMetaData();
             meta.ParseMetaData(WriteMp4(folder, "a.MP4", Field("CATE", Text("Traffic"))));
             Assert.Equal("Traffic", meta.Category);
 
@@ -85,7 +85,7 @@ namespace DPSecureApp.Tests
             byte[] zero = { 0, 0, 0, 0, (byte)'F', (byte)'R', (byte)'E', (byte)'E' };
             string path = WriteMp4(NewFolder(), "a.MP4", Field("USER", Text("Officer 7")), zero, Field("CATE", Text("Traffic")));
 
-            GalraBex meta = new GalraBex();
+            VideoMetaData meta = new VideoMetaData();
             meta.ParseMetaData(path);
 
             Assert.Equal("Officer 7", meta.AgentID);
@@ -95,7 +95,7 @@ namespace DPSecureApp.Tests
             // a hang fails the wait instead of blocking the run.
             byte[] zero64 = { 0, 0, 0, 1, (byte)'F', (byte)'R', (byte)'E', (byte)'E', 0, 0, 0, 0, 0, 0, 0, 0 };
             path = WriteMp4(NewFolder(), "b.MP4", Field("USER", Text("Officer 7")), zero64, Field("CATE", Text("Traffic")));
-            meta = new GalraBex();
+            meta = new VideoMetaData();
             Assert.True(Task.Run(() => meta.ParseMetaData(path)).Wait(10000));
             Assert.Equal("Officer 7", meta.AgentID);
             Assert.Equal(string.Empty, meta.Category);

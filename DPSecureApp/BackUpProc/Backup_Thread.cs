@@ -630,7 +630,7 @@ namespace DPSecureApp.BackUpProc
 
                                 // Metadata and the hash are read from the source file on the
                                 // camera, not from the copy.
-                                VelvoVia.GalraBex metaData= new VelvoVia.GalraBex();
+                                VelvoVia.VideoMetaData metaData= new VelvoVia.VideoMetaData();
                                 metaData.ParseMetaData(file.FullName);
                                 // An empty string is stored if hashing fails, because computeSHA2
                                 // swallows its errors.

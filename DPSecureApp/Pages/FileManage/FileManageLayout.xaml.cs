@@ -1368,17 +1368,17 @@ namespace DPSecureApp.Pages.FileManage
         /// </summary>
         private async void updateMetaData(VideoInfoTable videoInfo)
         {
-            VelvoVia.GalraBex GalraBex = new VelvoVia.GalraBex();
-            GalraBex.ParseMetaData(videoInfo.URL);
-            if (!string.IsNullOrEmpty(GalraBex.GPSLatitude))
+            VelvoVia.VideoMetaData metaData = new VelvoVia.VideoMetaData();
+            metaData.ParseMetaData(videoInfo.URL);
+            if (!string.IsNullOrEmpty(metaData.GPSLatitude))
             {
-                videoInfo.GPSLatitude = GalraBex.GPSLatitude;
-                videoInfo.GPSLongitude = GalraBex.GPSLongitude;
+                videoInfo.GPSLatitude = metaData.GPSLatitude;
+                videoInfo.GPSLongitude = metaData.GPSLongitude;
                 await Task.Factory.StartNew(() =>
                 {
                     lock (Backup_Thread.lockerForSqliteCmd)
                     {
-                        string upgradeSql = $@"UPDATE DATA SET GPSLatitude = '{GalraBex.GPSLatitude?.Replace("'", "''")}' , GPSLongitude = '{GalraBex.GPSLongitude?.Replace("'", "''")}' WHERE URL = '{videoInfo.URL?.Replace("'", "''")}';";
+                        string upgradeSql = $@"UPDATE DATA SET GPSLatitude = '{metaData.GPSLatitude?.Replace("'", "''")}' , GPSLongitude = '{metaData.GPSLongitude?.Replace("'", "''")}' WHERE URL = '{videoInfo.URL?.Replace("'", "''")}';";
                         DB.SQLiteCmdExecution(DPSecureApp.global_var.DB_Name, upgradeSql);
                     }
                 });

@@ -19,7 +19,7 @@ namespace GPS
 
     /// <summary>
     /// Reads the track from the recording itself: the moov/udta atoms VGPS (latitude and longitude
-    /// as float pairs, the first pair is what GalraBex takes as the file's position) and SGPS (the
+    /// as float pairs, the first pair is what VideoMetaData takes as the file's position) and SGPS (the
     /// hemisphere, e.g. "NE" or "SW"). A file without them gives an empty track.
     /// </summary>
     public class GPS
@@ -55,14 +55,14 @@ namespace GPS
                         {
                             break;
                         }
-                        // As in GalraBex, the walk steps into moov, udta and udta's user atom.
+                        // As in VideoMetaData, the walk steps into moov, udta and udta's user atom.
                         if (type == "moov" || (group == "moov" && type == "udta") || (group == "udta" && type == "user"))
                         {
                             group = type == "user" ? group : type;
                             location += headerSize;
                             continue;
                         }
-                        // A field's value follows a 4-byte text header, which GalraBex skips too.
+                        // A field's value follows a 4-byte text header, which VideoMetaData skips too.
                         if (group == "udta" && type == "VGPS")
                         {
                             fs.Seek(4, SeekOrigin.Current);
@@ -83,7 +83,7 @@ namespace GPS
                 return;
             }
 
-            // Without a hemisphere the coordinates are not used, as in GalraBex.
+            // Without a hemisphere the coordinates are not used, as in VideoMetaData.
             if (vgps == null || sgps.Length != 2)
             {
                 return;

@@ -6,7 +6,7 @@ using System.Text;
 
 namespace VelvoVia
 {
-    public class GalraBex
+    public class VideoMetaData
     {
         public string Category { get; private set; }
         public string AgentID { get; private set; }
@@ -21,12 +21,12 @@ namespace VelvoVia
         private Dictionary<string, AtomStructure> MoovAtomData = new Dictionary<string, AtomStructure>();
         private Dictionary<string, AtomStructure> UdtaAtomData = new Dictionary<string, AtomStructure>();
 
-        public GalraBex()
+        public VideoMetaData()
         {
-            initGalraBex();
+            initVideoMetaData();
         }
 
-        private void initGalraBex()
+        private void initVideoMetaData()
         {
             Category = string.Empty;
             AgentID = string.Empty;
@@ -166,12 +166,12 @@ namespace VelvoVia
         {
             // This resets every property, so values from a previously parsed file never survive
             // into this result.
-            initGalraBex();
+            initVideoMetaData();
             // These two atom names are built from raw bytes because their first character is
             // outside ASCII. Encoding.Default maps it using the machine's code page, and lookups
             // use the same conversion, so the names still match the dictionary keys.
-            string ObmerelModel = Encoding.Default.GetString(new byte[]{ 0xA9, 0x69, 0x6E, 0x66});
-            string ObmerelOS = Encoding.Default.GetString(new byte[] { 0xA9, 0x66, 0x6D, 0x74 });
+            string ModelAtomName = Encoding.Default.GetString(new byte[]{ 0xA9, 0x69, 0x6E, 0x66});
+            string OSAtomName = Encoding.Default.GetString(new byte[] { 0xA9, 0x66, 0x6D, 0x74 });
             try
             {
                 using (FileStream fs = new FileStream(Path, FileMode.Open, FileAccess.Read))
@@ -185,7 +185,7 @@ namespace VelvoVia
                     { return; }
                     // The order of this list matters. VGPS must come before SGPS so that the
                     // hemisphere signs are applied to coordinates that are already set.
-                    List<string> atomNames = new List<string>{ "FLAG", "TRIG", "VGPS", "SGPS", "CATE", "USER", "SNSN", "DUAL" , ObmerelModel, ObmerelOS };
+                    List<string> atomNames = new List<string>{ "FLAG", "TRIG", "VGPS", "SGPS", "CATE", "USER", "SNSN", "DUAL" , ModelAtomName, OSAtomName };
                     foreach (string eachAtomName in atomNames )
                     {
                         string data = string.Empty;
@@ -301,7 +301,7 @@ namespace VelvoVia
                                         // Atoms not matched by a case above fall through here.
                                         // Only the model atom is assigned; any other name reaching
                                         // this point is read but not stored.
-                                        if (eachAtomName.Equals(ObmerelModel))
+                                        if (eachAtomName.Equals(ModelAtomName))
                                         {
                                             data = Encoding.Default.GetString(bytedata);
                                             dataindex = data.IndexOf("\0");
