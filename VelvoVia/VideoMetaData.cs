@@ -294,8 +294,7 @@ namespace VelvoVia
                                         SerialNumber = data;
                                         break;
                                     case "DUAL":
-                                        data = bytedata[0].ToString("X");
-                                        WirelessDualCam = data;
+                                        WirelessDualCam = bytedata[0].ToString("X");
                                         break;
                                     default:
                                         // Atoms not matched by a case above fall through here.
