@@ -45,7 +45,7 @@ namespace DPSecureApp.Content
             { "VideoLink", TrackingClasses_GA4.Value.SmartDetection }
         };
 
-        public delegate void UpdateBackUp_ProgressBarUI_Delegate(String str);
+        public delegate void ApplySelectedSource_Delegate(String str);
 
         BackgroundWorker lockClonePageBW = new BackgroundWorker();
         BackgroundWorker firstTimeToShowBW = new BackgroundWorker();
@@ -80,10 +80,10 @@ namespace DPSecureApp.Content
             // ApplicationIdle defers the colour and tracking work until the tab navigation has
             // finished and the UI is idle, and passes the source string captured now rather than
             // reading the event later.
-            this.Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new UpdateBackUp_ProgressBarUI_Delegate(UpdateBackUp_ProgressBarUI), selectSource);
+            this.Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new ApplySelectedSource_Delegate(ApplySelectedSource), selectSource);
         }
 
-        private void UpdateBackUp_ProgressBarUI(String selectSource)
+        private void ApplySelectedSource(String selectSource)
         {           
             nowSelectedSource = selectSource;
 
