@@ -63,35 +63,35 @@ namespace DPSecureApp
             // it does not shift.
             ErrorCounter.Visibility = Visibility.Hidden;
             PasswordBox.IsEnabled = false;
-            var fooCamera = global_var.selectIndex;
+            var selectIndex = global_var.selectIndex;
 
-            var fooResult = false;
+            var result = false;
             // The password is read on the UI thread before the background task starts, because the
             // PasswordBox must only be touched from the UI thread.
             var password = PasswordBox.Password.ToString();
             // The device check runs on a worker thread so the UI keeps responding. The await
             // brings execution back to the UI thread before any control is updated.
-            fooResult = await Task.Factory.StartNew<bool>(delegate ()
+            result = await Task.Factory.StartNew<bool>(delegate ()
             {
                 return camera.ConfirmPassword(password);
             });
-            if (fooResult)
+            if (result)
             {
                 // A correct password resets the failure count, so earlier wrong tries no longer
                 // count toward the limit.
                 camera.passwordErrorCnt = 0;
                 // The result is that of turning the password off: if the camera refuses, the
                 // failure text shows and the dialog stays open for another try.
-                fooResult = await Task.Factory.StartNew<bool>(delegate ()
+                result = await Task.Factory.StartNew<bool>(delegate ()
                 {
                     return camera.TurnPasswordOff(password);
                 });
                 StatusFrame.Visibility = Visibility.Collapsed;
                 MsgFrame.Visibility = Visibility.Visible;
-                MsgText.Text = fooResult ? DPSecureApp.Resources.Resources.strPwdPass : DPSecureApp.Resources.Resources.strFail;
+                MsgText.Text = result ? DPSecureApp.Resources.Resources.strPwdPass : DPSecureApp.Resources.Resources.strFail;
                 var myRGBColor = (Color)ColorConverter.ConvertFromString("#333333");
                 MsgText.Foreground = new SolidColorBrush(myRGBColor);
-                FinishResult = fooResult;
+                FinishResult = result;
             }
             else
             {
@@ -126,7 +126,7 @@ namespace DPSecureApp
             {
                 PasswordBox.IsEnabled = true;
             }
-            return fooResult;
+            return result;
         }
 
         /// <summary>
@@ -140,13 +140,13 @@ namespace DPSecureApp
             MsgFrame.Visibility = Visibility.Collapsed;
             PasswordBox.IsEnabled = false;
 
-            var fooResult = false;
+            var result = false;
             var inputPWD = PasswordBox.Password;
-            fooResult = await Task.Factory.StartNew<bool>(delegate ()
+            result = await Task.Factory.StartNew<bool>(delegate ()
             {
                 return camera.ConfirmPassword(inputPWD);
             });
-            if (fooResult)
+            if (result)
             {
                 StatusFrame.Visibility = Visibility.Collapsed;
                 MsgFrame.Visibility = Visibility.Visible;
@@ -166,7 +166,7 @@ namespace DPSecureApp
                 MsgText.Foreground = customBrush.ErrorRedBrush;                
             }
             PasswordBox.IsEnabled = true;
-            return fooResult;            
+            return result;            
         }
 
         /// <summary>
@@ -181,13 +181,13 @@ namespace DPSecureApp
             ErrorCounter.Visibility = Visibility.Hidden;
             PasswordBox.IsEnabled = false;
 
-            var fooResult = false;
+            var result = false;
             var inputPWD = PasswordBox.Password;
-            fooResult = await Task.Factory.StartNew<bool>(delegate ()
+            result = await Task.Factory.StartNew<bool>(delegate ()
             {
                 return dpbInfo.camera.ConfirmPassword(inputPWD);
             });
-            if (fooResult)
+            if (result)
             {
                 dpbInfo.camera.passwordErrorCnt = 0;
                 dpbInfo.status.password = inputPWD;
@@ -227,7 +227,7 @@ namespace DPSecureApp
             {
                 PasswordBox.IsEnabled = true;
             }
-            return fooResult;
+            return result;
         }
 
         /// <summary>
@@ -241,13 +241,13 @@ namespace DPSecureApp
             ErrorCounter.Visibility = Visibility.Hidden;
             PasswordBox.IsEnabled = false;
 
-            var fooResult = false;
+            var result = false;
             var inputPWD = PasswordBox.Password;
-            fooResult = await Task.Factory.StartNew<bool>(delegate ()
+            result = await Task.Factory.StartNew<bool>(delegate ()
             {
                 return dpbInfo.camera.ConfirmPassword(inputPWD);
             });
-            if (fooResult)
+            if (result)
             {
                 dpbInfo.camera.passwordErrorCnt = 0;
                 dpbInfo.status.password = inputPWD;
@@ -292,7 +292,7 @@ namespace DPSecureApp
                 // The disk is shown only after the password is cached and the wait text is up.
                 // FinishResult is set once this call has returned; its result is returned, so a
                 // disk the camera does not show ends the dialog without opening it.
-                fooResult = await Task.Factory.StartNew<bool>(delegate ()
+                result = await Task.Factory.StartNew<bool>(delegate ()
                 {
                     return dpbInfo.camera.SetDiskVisible(inputPWD, isWritable);
                 });
@@ -328,7 +328,7 @@ namespace DPSecureApp
             {
                 PasswordBox.IsEnabled = true;
             }
-            return fooResult;
+            return result;
         }
 
         /// <summary>
@@ -368,8 +368,8 @@ namespace DPSecureApp
                 var sentryEvent = SentrySdk.CaptureMessage(ex.Message, configureScope =>
                 {
                     configureScope.Level = SentryLevel.Warning;
-                    var log_title = System.Text.Encoding.UTF8.GetBytes(errorMessage);
-                    configureScope.AddAttachment(log_title, "Info.txt");
+                    var bytes = System.Text.Encoding.UTF8.GetBytes(errorMessage);
+                    configureScope.AddAttachment(bytes, "Info.txt");
                 });
 
             }
