@@ -546,8 +546,8 @@ namespace DPSecureApp.Pages.NewTools
         /// </summary>
         private ModernDialog MyDialog(ModernDialog dialog, string text, string title, bool result)
         {
-            MsgDialog MyDialog = new MsgDialog();
-            MyDialog.setResultIcon(result);
+            MsgDialog msgDialog = new MsgDialog();
+            msgDialog.setResultIcon(result);
 
             Button btn_OK = new Button()
             {
@@ -563,9 +563,9 @@ namespace DPSecureApp.Pages.NewTools
 
             dialog.Buttons = new Button[] { btn_OK };
             dialog.Title = title;
-            dialog.Content = MyDialog;
+            dialog.Content = msgDialog;
             dialog.SizeToContent = System.Windows.SizeToContent.WidthAndHeight;
-            MyDialog.MsgText.Text = text;
+            msgDialog.MsgText.Text = text;
             btn_OK.Click += (ss, ee) =>
             {
                 btn_Cancel.IsEnabled = true;
@@ -581,8 +581,8 @@ namespace DPSecureApp.Pages.NewTools
         /// </summary>
         private string GenerateUID()
         {
-            long seconds = System.Convert.ToInt64(DateTime.Now.ToString("yyyyMMddHHmmssfff"), 10);
-            string hexStr1 = seconds.ToString("X");
+            long timestamp = System.Convert.ToInt64(DateTime.Now.ToString("yyyyMMddHHmmssfff"), 10);
+            string hexStr1 = timestamp.ToString("X");
             // DayOfWeek is always 0 to 6, so the default branch never runs.
             string dayInWeek = ((int)DateTime.Now.DayOfWeek).ToString("d");
             char[] carr = hexStr1.ToCharArray();
