@@ -2152,7 +2152,7 @@ namespace DPSecureApp.Pages.FileManage
             MediaCabinetContent.PlayIndex = MediaCabinetContent.PlayList.IndexOf(videoInfoRow);
             if (!MediaCabinetContent.isOpen)
             {
-                mediaCabinetContent = new MediaCabinetContent(videoInfoRow, (long)tempselectedDGIndex, this, vlcPlayer.MediaPlayer.Position, videoVolumeSlider.Value);
+                mediaCabinetContent = new MediaCabinetContent(videoInfoRow, tempselectedDGIndex, this, vlcPlayer.MediaPlayer.Position, videoVolumeSlider.Value);
                 vlcPlayer.MediaPlayer.Stop();
                 videoPlayTimer.Stop();
                 mediaCabinetWnd = new MediaCabinetModernWindow();
@@ -2249,7 +2249,7 @@ namespace DPSecureApp.Pages.FileManage
                 // With the cabinet already open, the other item is sent to it instead of opening a
                 // second window.
                 mediaCabinetContent.Focus();
-                mediaCabinetContent.VideoPlayer_ShowAnother(videoInfoRow, (long)tempselectedDGIndex);
+                mediaCabinetContent.VideoPlayer_ShowAnother(videoInfoRow, tempselectedDGIndex);
             }
         }
 
@@ -2441,8 +2441,8 @@ namespace DPSecureApp.Pages.FileManage
                     }
 
                     var xy = new object[2];
-                    xy[0] = gpsInfo.latitude[Convert.ToInt32(j)];
-                    xy[1] = gpsInfo.longitude[Convert.ToInt32(j)];
+                    xy[0] = gpsInfo.latitude[j];
+                    xy[1] = gpsInfo.longitude[j];
 
                     if (GPS.GPS.isEqualAbs10K((double)xy[0]))
                     {
