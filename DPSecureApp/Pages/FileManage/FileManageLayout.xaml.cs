@@ -1190,12 +1190,9 @@ namespace DPSecureApp.Pages.FileManage
                 VideoPlayControl.Visibility = Visibility.Hidden;
                 AudioImageGrid.Visibility = Visibility.Hidden;
                 PhotoControl.Visibility = Visibility.Visible;
-                BitmapSource bitmap = null;
                 // The photo is shown as the shell's extra-large thumbnail, not as the
                 // full-resolution file.
-                bitmap = ShellFile.FromFilePath(playVideoFilePath).Thumbnail.ExtraLargeBitmapSource;
-
-                imageViewer.Source = bitmap;
+                imageViewer.Source = ShellFile.FromFilePath(playVideoFilePath).Thumbnail.ExtraLargeBitmapSource;
                 imageViewer.Visibility = Visibility.Visible;
                 vlcPlayer.Visibility = Visibility.Hidden;
                 CanvasBlock.Visibility = Visibility.Hidden;
@@ -1899,8 +1896,7 @@ namespace DPSecureApp.Pages.FileManage
             {
                 UpdateUI();
                 EditBtn.Visibility = Visibility.Visible;
-                var DGselectedIndex = GetDatabaseWithCondition(nowSelectedFileName);
-                DG.SelectedIndex = DGselectedIndex;
+                DG.SelectedIndex = GetDatabaseWithCondition(nowSelectedFileName);
             }
             else
             {
@@ -2181,8 +2177,7 @@ namespace DPSecureApp.Pages.FileManage
                     {
                         if (photoVideoInfo.FileName == MediaCabinetContent.PlayList[MediaCabinetContent.PlayIndex].FileName)
                         {
-                            var tempIndex = DG.Items.IndexOf(photoVideoInfo);
-                            DG.SelectedItem = DG.Items.GetItemAt(tempIndex);
+                            DG.SelectedItem = DG.Items.GetItemAt(DG.Items.IndexOf(photoVideoInfo));
                             DG.ScrollIntoView(photoVideoInfo);
                             break;
                         }
