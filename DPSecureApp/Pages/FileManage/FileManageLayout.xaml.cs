@@ -1974,16 +1974,16 @@ namespace DPSecureApp.Pages.FileManage
 		/// </summary>
 		private void SaveBtn_Click(Object sender, RoutedEventArgs e)
         {
-            ModifyVideoInfo sboxMsg = (ModifyVideoInfo)sender;
+            ModifyVideoInfo modifyVideoInfo = (ModifyVideoInfo)sender;
             string s_Cate="";
             string s_Owner="";
-            if(sboxMsg.CategoryComboBox.SelectedValue == null)
+            if(modifyVideoInfo.CategoryComboBox.SelectedValue == null)
 			{
                 s_Cate = "";
             }
 			else
 			{
-                s_Cate = sboxMsg.CategoryComboBox.SelectedValue.ToString();
+                s_Cate = modifyVideoInfo.CategoryComboBox.SelectedValue.ToString();
             }
             var old_Cate = (DG.SelectedItem as VideoInfoTable).Category;
             if (old_Cate != s_Cate)
@@ -1991,13 +1991,13 @@ namespace DPSecureApp.Pages.FileManage
                 string GA4customCategory = string.Join(",", (DG.SelectedItem as VideoInfoTable).FileName, old_Cate, s_Cate);
             }
 
-            if (sboxMsg.OwnerComboBox.SelectedValue == null)
+            if (modifyVideoInfo.OwnerComboBox.SelectedValue == null)
             {
                 s_Owner = "";
             }
             else
             {
-                s_Owner = sboxMsg.OwnerComboBox.SelectedValue.ToString();
+                s_Owner = modifyVideoInfo.OwnerComboBox.SelectedValue.ToString();
             }
             var old_Owner = (DG.SelectedItem as VideoInfoTable).AgentID;
             if (old_Owner != s_Owner)
@@ -2005,11 +2005,11 @@ namespace DPSecureApp.Pages.FileManage
                 string GA4customOwner = string.Join(",", (DG.SelectedItem as VideoInfoTable).FileName, old_Owner, s_Owner) ;
             }
 
-            string s_Desc = sboxMsg.DescTextBox.Text;
-            if (sboxMsg.VideoDescription.Text.ToString() != string.Empty)
+            string s_Desc = modifyVideoInfo.DescTextBox.Text;
+            if (modifyVideoInfo.VideoDescription.Text.ToString() != string.Empty)
             {
-                s_Desc = s_Desc + "[" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "] " + sboxMsg.VideoDescription.Text.ToString() + "\n";
-                string GA4customDescription = string.Join(",", (DG.SelectedItem as VideoInfoTable).FileName, sboxMsg.VideoDescription.Text.ToString());
+                s_Desc = s_Desc + "[" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "] " + modifyVideoInfo.VideoDescription.Text.ToString() + "\n";
+                string GA4customDescription = string.Join(",", (DG.SelectedItem as VideoInfoTable).FileName, modifyVideoInfo.VideoDescription.Text.ToString());
             }
             DatabaseMethod.editVideoInfoMember((VideoInfoTable)DG.SelectedItem, s_Cate, s_Owner, s_Desc);
         }
@@ -2133,10 +2133,10 @@ namespace DPSecureApp.Pages.FileManage
             MediaCabinetContent.PlayList = new List<VideoInfoTable>();
             foreach (var item in DG.Items)
             {
-                VideoInfoTable ss = item as VideoInfoTable;
-                var tempfloorName = new FileInfo(ss.URL).Name.ToLower();
-                if (tempfloorName.Contains(".wav")) { continue; }
-                MediaCabinetContent.PlayList.Add(ss);
+                VideoInfoTable videoInfo = item as VideoInfoTable;
+                var fileName = new FileInfo(videoInfo.URL).Name.ToLower();
+                if (fileName.Contains(".wav")) { continue; }
+                MediaCabinetContent.PlayList.Add(videoInfo);
             }
             if (DG.SelectedIndex == -1)
             {
@@ -2712,14 +2712,14 @@ namespace DPSecureApp.Pages.FileManage
             // in the current language. MenuItem_Click matches that label to build the empty-value
             // condition.
             DPSecureApp.global_var.emptyStringItemName = "(" + DPSecureApp.Resources.Resources.strEmpty + ")";
-            var combobox = new ContextMenu()
+            var contextMenu = new ContextMenu()
             {
                 IsEnabled = true,
                 Placement = PlacementMode.Bottom,
                 IsOpen = true,
                 Tag = Tag
             };
-            combobox.Closed += ContextMenu_Closed;
+            contextMenu.Closed += ContextMenu_Closed;
             List<ComboBoxQueryItem> queryItemList=null;
             switch (Tag)
             {
@@ -2739,10 +2739,10 @@ namespace DPSecureApp.Pages.FileManage
             {
                 for (int i = 0; i < queryItemList.Count; i++)
                 {
-                    combobox.Items.Add(CreateMenuItems(queryItemList[i], i));
+                    contextMenu.Items.Add(CreateMenuItems(queryItemList[i], i));
                 }
             }
-            return combobox;
+            return contextMenu;
         }
 
         /// <summary>
@@ -3013,13 +3013,13 @@ namespace DPSecureApp.Pages.FileManage
         /// </summary>
         private async void VideoExportButton_Click(object sender, RoutedEventArgs e)
         {
-            List<string> deleteList = new List<string>();
-            deleteList.Clear();
+            List<string> exportList = new List<string>();
+            exportList.Clear();
             foreach (var item in DG.SelectedItems)
             {
                 var newItem = item as VideoInfoTable;
                 var selected_path = newItem.URL;
-                deleteList.Add(selected_path);
+                exportList.Add(selected_path);
             }
             nowSelectedFileName = (DG.SelectedItem as VideoInfoTable).FileName;
             var outputPath = string.Empty;
