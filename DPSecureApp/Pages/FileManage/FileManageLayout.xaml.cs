@@ -283,7 +283,7 @@ namespace DPSecureApp.Pages.FileManage
         /// dev tools. On any failure the JavaScript-map flag is cleared and the map element is
         /// never attached, so later code falls back to the no-map layout.
         /// </summary>
-        public async Task InitializeFireFox(string VCRedistVersion)
+        public async Task InitializeMapBrowser(string VCRedistVersion)
         {
             try
             {
@@ -412,7 +412,7 @@ namespace DPSecureApp.Pages.FileManage
                     }
                     else
                     {
-                        await InitializeFireFox(VCRedistVersion);
+                        await InitializeMapBrowser(VCRedistVersion);
                     }
                 }
             }
@@ -637,7 +637,7 @@ namespace DPSecureApp.Pages.FileManage
                             ShowInstallFailResult();
                             return;
                         }
-                        await InitializeFireFox(VCRedistVersion);
+                        await InitializeMapBrowser(VCRedistVersion);
                         // Closed only now, so the caller's ShowDialog returns with the browser set up.
                         dialogInfo.Close();
                     }
