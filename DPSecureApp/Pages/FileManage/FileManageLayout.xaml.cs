@@ -283,7 +283,7 @@ namespace DPSecureApp.Pages.FileManage
         /// dev tools. On any failure the JavaScript-map flag is cleared and the map element is
         /// never attached, so later code falls back to the no-map layout.
         /// </summary>
-        public async Task InitializeFireFox(string VCRedistVersion)
+        public async Task InitializeMapBrowser(string VCRedistVersion)
         {
             try
             {
@@ -412,7 +412,7 @@ namespace DPSecureApp.Pages.FileManage
                     }
                     else
                     {
-                        await InitializeFireFox(VCRedistVersion);
+                        await InitializeMapBrowser(VCRedistVersion);
                     }
                 }
             }
@@ -637,7 +637,7 @@ namespace DPSecureApp.Pages.FileManage
                             ShowInstallFailResult();
                             return;
                         }
-                        await InitializeFireFox(VCRedistVersion);
+                        await InitializeMapBrowser(VCRedistVersion);
                         // Closed only now, so the caller's ShowDialog returns with the browser set up.
                         dialogInfo.Close();
                     }
@@ -1190,12 +1190,9 @@ namespace DPSecureApp.Pages.FileManage
                 VideoPlayControl.Visibility = Visibility.Hidden;
                 AudioImageGrid.Visibility = Visibility.Hidden;
                 PhotoControl.Visibility = Visibility.Visible;
-                BitmapSource bitmap = null;
                 // The photo is shown as the shell's extra-large thumbnail, not as the
                 // full-resolution file.
-                bitmap = ShellFile.FromFilePath(playVideoFilePath).Thumbnail.ExtraLargeBitmapSource;
-
-                imageViewer.Source = bitmap;
+                imageViewer.Source = ShellFile.FromFilePath(playVideoFilePath).Thumbnail.ExtraLargeBitmapSource;
                 imageViewer.Visibility = Visibility.Visible;
                 vlcPlayer.Visibility = Visibility.Hidden;
                 CanvasBlock.Visibility = Visibility.Hidden;
@@ -1899,8 +1896,7 @@ namespace DPSecureApp.Pages.FileManage
             {
                 UpdateUI();
                 EditBtn.Visibility = Visibility.Visible;
-                var DGselectedIndex = GetDatabaseWithCondition(nowSelectedFileName);
-                DG.SelectedIndex = DGselectedIndex;
+                DG.SelectedIndex = GetDatabaseWithCondition(nowSelectedFileName);
             }
             else
             {
@@ -1978,16 +1974,16 @@ namespace DPSecureApp.Pages.FileManage
 		/// </summary>
 		private void SaveBtn_Click(Object sender, RoutedEventArgs e)
         {
-            ModifyVideoInfo sboxMsg = (ModifyVideoInfo)sender;
+            ModifyVideoInfo modifyVideoInfo = (ModifyVideoInfo)sender;
             string s_Cate="";
             string s_Owner="";
-            if(sboxMsg.CategoryComboBox.SelectedValue == null)
+            if(modifyVideoInfo.CategoryComboBox.SelectedValue == null)
 			{
                 s_Cate = "";
             }
 			else
 			{
-                s_Cate = sboxMsg.CategoryComboBox.SelectedValue.ToString();
+                s_Cate = modifyVideoInfo.CategoryComboBox.SelectedValue.ToString();
             }
             var old_Cate = (DG.SelectedItem as VideoInfoTable).Category;
             if (old_Cate != s_Cate)
@@ -1995,13 +1991,13 @@ namespace DPSecureApp.Pages.FileManage
                 string GA4customCategory = string.Join(",", (DG.SelectedItem as VideoInfoTable).FileName, old_Cate, s_Cate);
             }
 
-            if (sboxMsg.OwnerComboBox.SelectedValue == null)
+            if (modifyVideoInfo.OwnerComboBox.SelectedValue == null)
             {
                 s_Owner = "";
             }
             else
             {
-                s_Owner = sboxMsg.OwnerComboBox.SelectedValue.ToString();
+                s_Owner = modifyVideoInfo.OwnerComboBox.SelectedValue.ToString();
             }
             var old_Owner = (DG.SelectedItem as VideoInfoTable).AgentID;
             if (old_Owner != s_Owner)
@@ -2009,11 +2005,11 @@ namespace DPSecureApp.Pages.FileManage
                 string GA4customOwner = string.Join(",", (DG.SelectedItem as VideoInfoTable).FileName, old_Owner, s_Owner) ;
             }
 
-            string s_Desc = sboxMsg.DescTextBox.Text;
-            if (sboxMsg.VideoDescription.Text.ToString() != string.Empty)
+            string s_Desc = modifyVideoInfo.DescTextBox.Text;
+            if (modifyVideoInfo.VideoDescription.Text.ToString() != string.Empty)
             {
-                s_Desc = s_Desc + "[" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "] " + sboxMsg.VideoDescription.Text.ToString() + "\n";
-                string GA4customDescription = string.Join(",", (DG.SelectedItem as VideoInfoTable).FileName, sboxMsg.VideoDescription.Text.ToString());
+                s_Desc = s_Desc + "[" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "] " + modifyVideoInfo.VideoDescription.Text.ToString() + "\n";
+                string GA4customDescription = string.Join(",", (DG.SelectedItem as VideoInfoTable).FileName, modifyVideoInfo.VideoDescription.Text.ToString());
             }
             DatabaseMethod.editVideoInfoMember((VideoInfoTable)DG.SelectedItem, s_Cate, s_Owner, s_Desc);
         }
@@ -2137,10 +2133,10 @@ namespace DPSecureApp.Pages.FileManage
             MediaCabinetContent.PlayList = new List<VideoInfoTable>();
             foreach (var item in DG.Items)
             {
-                VideoInfoTable ss = item as VideoInfoTable;
-                var tempfloorName = new FileInfo(ss.URL).Name.ToLower();
-                if (tempfloorName.Contains(".wav")) { continue; }
-                MediaCabinetContent.PlayList.Add(ss);
+                VideoInfoTable videoInfo = item as VideoInfoTable;
+                var fileName = new FileInfo(videoInfo.URL).Name.ToLower();
+                if (fileName.Contains(".wav")) { continue; }
+                MediaCabinetContent.PlayList.Add(videoInfo);
             }
             if (DG.SelectedIndex == -1)
             {
@@ -2152,7 +2148,7 @@ namespace DPSecureApp.Pages.FileManage
             MediaCabinetContent.PlayIndex = MediaCabinetContent.PlayList.IndexOf(videoInfoRow);
             if (!MediaCabinetContent.isOpen)
             {
-                mediaCabinetContent = new MediaCabinetContent(videoInfoRow, (long)tempselectedDGIndex, this, vlcPlayer.MediaPlayer.Position, videoVolumeSlider.Value);
+                mediaCabinetContent = new MediaCabinetContent(videoInfoRow, tempselectedDGIndex, this, vlcPlayer.MediaPlayer.Position, videoVolumeSlider.Value);
                 vlcPlayer.MediaPlayer.Stop();
                 videoPlayTimer.Stop();
                 mediaCabinetWnd = new MediaCabinetModernWindow();
@@ -2181,8 +2177,7 @@ namespace DPSecureApp.Pages.FileManage
                     {
                         if (photoVideoInfo.FileName == MediaCabinetContent.PlayList[MediaCabinetContent.PlayIndex].FileName)
                         {
-                            var tempIndex = DG.Items.IndexOf(photoVideoInfo);
-                            DG.SelectedItem = DG.Items.GetItemAt(tempIndex);
+                            DG.SelectedItem = DG.Items.GetItemAt(DG.Items.IndexOf(photoVideoInfo));
                             DG.ScrollIntoView(photoVideoInfo);
                             break;
                         }
@@ -2249,7 +2244,7 @@ namespace DPSecureApp.Pages.FileManage
                 // With the cabinet already open, the other item is sent to it instead of opening a
                 // second window.
                 mediaCabinetContent.Focus();
-                mediaCabinetContent.VideoPlayer_ShowAnother(videoInfoRow, (long)tempselectedDGIndex);
+                mediaCabinetContent.VideoPlayer_ShowAnother(videoInfoRow, tempselectedDGIndex);
             }
         }
 
@@ -2441,8 +2436,8 @@ namespace DPSecureApp.Pages.FileManage
                     }
 
                     var xy = new object[2];
-                    xy[0] = gpsInfo.latitude[Convert.ToInt32(j)];
-                    xy[1] = gpsInfo.longitude[Convert.ToInt32(j)];
+                    xy[0] = gpsInfo.latitude[j];
+                    xy[1] = gpsInfo.longitude[j];
 
                     if (GPS.GPS.isEqualAbs10K((double)xy[0]))
                     {
@@ -2717,14 +2712,14 @@ namespace DPSecureApp.Pages.FileManage
             // in the current language. MenuItem_Click matches that label to build the empty-value
             // condition.
             DPSecureApp.global_var.emptyStringItemName = "(" + DPSecureApp.Resources.Resources.strEmpty + ")";
-            var combobox = new ContextMenu()
+            var contextMenu = new ContextMenu()
             {
                 IsEnabled = true,
                 Placement = PlacementMode.Bottom,
                 IsOpen = true,
                 Tag = Tag
             };
-            combobox.Closed += ContextMenu_Closed;
+            contextMenu.Closed += ContextMenu_Closed;
             List<ComboBoxQueryItem> queryItemList=null;
             switch (Tag)
             {
@@ -2744,10 +2739,10 @@ namespace DPSecureApp.Pages.FileManage
             {
                 for (int i = 0; i < queryItemList.Count; i++)
                 {
-                    combobox.Items.Add(CreateMenuItems(queryItemList[i], i));
+                    contextMenu.Items.Add(CreateMenuItems(queryItemList[i], i));
                 }
             }
-            return combobox;
+            return contextMenu;
         }
 
         /// <summary>
@@ -3018,13 +3013,13 @@ namespace DPSecureApp.Pages.FileManage
         /// </summary>
         private async void VideoExportButton_Click(object sender, RoutedEventArgs e)
         {
-            List<string> deleteList = new List<string>();
-            deleteList.Clear();
+            List<string> exportList = new List<string>();
+            exportList.Clear();
             foreach (var item in DG.SelectedItems)
             {
                 var newItem = item as VideoInfoTable;
                 var selected_path = newItem.URL;
-                deleteList.Add(selected_path);
+                exportList.Add(selected_path);
             }
             nowSelectedFileName = (DG.SelectedItem as VideoInfoTable).FileName;
             var outputPath = string.Empty;
