@@ -156,7 +156,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
                 // At 30 fps the step is about 13.04 frames, so sample 3 seeks to frame 39.13.
                 // FramePos can be fractional.
                 samplingInterval = fps / 2.3;   /// sampling period
-                var frameCount = (double)capture.Get(VideoCaptureProperties.FrameCount);
+                var frameCount = capture.Get(VideoCaptureProperties.FrameCount);
 
                 while (true)
                 {
@@ -260,8 +260,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
                         frame.Reshape(1, 0).GetArray(out byte[] resizeframe);
                         NDArray nd = np.frombuffer(resizeframe, np.uint8).reshape(1, copyFrame.Height, copyFrame.Width, 3);
                         var result = sess.run(outputTensorArr, new FeedItem(imgTensor, nd));
-                        var raw = new RawPredictResult() { RawResult = result, Frame = copyFrame, FramePos = currentPos, Fps = fps };
-                        yield return raw;
+                        yield return new RawPredictResult() { RawResult = result, Frame = copyFrame, FramePos = currentPos, Fps = fps };
                     }
                     else
                         yield return new RawPredictResult() { RawResult = null, Frame = copyFrame, FramePos = currentPos, Fps = fps };
