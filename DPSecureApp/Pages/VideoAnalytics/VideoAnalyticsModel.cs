@@ -414,12 +414,12 @@ namespace DPSecureApp.Pages.VideoAnalytics
                         {
                             using (var page = ocrEngine.Process(img, TesseractOCR.Enums.PageSegMode.SingleLine))
                             {
-                                var isConfidence = page.MeanConfidence;
+                                var meanConfidence = page.MeanConfidence;
                                 var result = page.Text;
                                 var r = string.Empty;
                                 // Below the confidence threshold r stays empty, so the read is
                                 // rejected.
-                                if (isConfidence > ocrConfidence)
+                                if (meanConfidence > ocrConfidence)
                                 {
                                     // Only uppercase letters and digits survive, so lowercase text
                                     // is dropped.
@@ -444,10 +444,10 @@ namespace DPSecureApp.Pages.VideoAnalytics
                             {
                                 using (var page = ocrEngine.Process(img, TesseractOCR.Enums.PageSegMode.SingleLine))
                                 {
-                                    var isConfidence = page.MeanConfidence;
+                                    var meanConfidence = page.MeanConfidence;
                                     var result = page.Text;
                                     var r = string.Empty;
-                                    if (isConfidence > ocrConfidence)
+                                    if (meanConfidence > ocrConfidence)
                                     {
                                         r = new Regex("[^A-Z0-9]").Replace(result, ""); // all non-alphabetical and digit characters removed
                                     }
