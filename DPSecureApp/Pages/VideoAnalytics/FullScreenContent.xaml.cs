@@ -696,8 +696,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
 
             // Converts tile time to a fraction, e.g. 30000 ms in a 120000 ms clip gives 0.25.
             double targetFilePos = fileTime / vlcPlayer.MediaPlayer.Length;
-            double width = videoTimeProgressBar.Maximum;
-            videoTimeProgressBar.Value = width * targetFilePos;
+            videoTimeProgressBar.Value = videoTimeProgressBar.Maximum * targetFilePos;
             vlcPlayer.MediaPlayer.Position = (float)targetFilePos;
 
             UpdateCurrentTimeText();
