@@ -156,7 +156,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
                 // At 30 fps the step is about 13.04 frames, so sample 3 seeks to frame 39.13.
                 // FramePos can be fractional.
                 samplingInterval = fps / 2.3;   /// sampling period
-                var frameCount = (double)capture.Get(VideoCaptureProperties.FrameCount);
+                var frameCount = capture.Get(VideoCaptureProperties.FrameCount);
 
                 while (true)
                 {
@@ -260,8 +260,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
                         frame.Reshape(1, 0).GetArray(out byte[] resizeframe);
                         NDArray nd = np.frombuffer(resizeframe, np.uint8).reshape(1, copyFrame.Height, copyFrame.Width, 3);
                         var result = sess.run(outputTensorArr, new FeedItem(imgTensor, nd));
-                        var raw = new RawPredictResult() { RawResult = result, Frame = copyFrame, FramePos = currentPos, Fps = fps };
-                        yield return raw;
+                        yield return new RawPredictResult() { RawResult = result, Frame = copyFrame, FramePos = currentPos, Fps = fps };
                     }
                     else
                         yield return new RawPredictResult() { RawResult = null, Frame = copyFrame, FramePos = currentPos, Fps = fps };
@@ -415,12 +414,12 @@ namespace DPSecureApp.Pages.VideoAnalytics
                         {
                             using (var page = ocrEngine.Process(img, TesseractOCR.Enums.PageSegMode.SingleLine))
                             {
-                                var isConfidence = page.MeanConfidence;
+                                var meanConfidence = page.MeanConfidence;
                                 var result = page.Text;
                                 var r = string.Empty;
                                 // Below the confidence threshold r stays empty, so the read is
                                 // rejected.
-                                if (isConfidence > ocrConfidence)
+                                if (meanConfidence > ocrConfidence)
                                 {
                                     // Only uppercase letters and digits survive, so lowercase text
                                     // is dropped.
@@ -445,10 +444,10 @@ namespace DPSecureApp.Pages.VideoAnalytics
                             {
                                 using (var page = ocrEngine.Process(img, TesseractOCR.Enums.PageSegMode.SingleLine))
                                 {
-                                    var isConfidence = page.MeanConfidence;
+                                    var meanConfidence = page.MeanConfidence;
                                     var result = page.Text;
                                     var r = string.Empty;
-                                    if (isConfidence > ocrConfidence)
+                                    if (meanConfidence > ocrConfidence)
                                     {
                                         r = new Regex("[^A-Z0-9]").Replace(result, ""); // all non-alphabetical and digit characters removed
                                     }
