@@ -298,9 +298,8 @@ namespace DPSecureApp
                 camera.status.isUpgrading = true;
                 var passresult = await PWDEnter.PasswordConfirmAndShowStorageDialog(camera);
                 camera.status.isUpgrading = false;
-                bool result = passresult;
 
-                if (result)
+                if (passresult)
                 {
                     dialogPWDcheck.DialogResult = true;
                     dialogPWDcheck.Close();
