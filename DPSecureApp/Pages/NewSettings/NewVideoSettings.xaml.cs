@@ -572,9 +572,9 @@ namespace DPSecureApp.Pages.NewSettings
                         VideoEIS.IsEnabled = false;
 
                         VideoAutoMode.IsEnabled = false;
-                        var cameraModel = USBCamera.selectCamera.dpbInfo.camera;
-                        cameraModel.SetAutoMode(DriveProBody.DPBClass.IsEnableStatement.Off);
-                        cameraModel.SetPowerSaving(DriveProBody.DPBClass.IsEnableStatement.On);
+                        var camera = USBCamera.selectCamera.dpbInfo.camera;
+                        camera.SetAutoMode(DriveProBody.DPBClass.IsEnableStatement.Off);
+                        camera.SetPowerSaving(DriveProBody.DPBClass.IsEnableStatement.On);
 
                         return;
                     default:
