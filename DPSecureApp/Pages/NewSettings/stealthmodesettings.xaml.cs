@@ -169,8 +169,8 @@ namespace DPSecureApp.Pages.NewSettings
                 // if no camera is selected.
                 global_var.Gtracker.trackEventAsync(TrackingClasses.Category.Exception, TrackingClasses.Action.Settings_StealthMode + " " + (DPBClass.IsEnableStatement)(ushort)select, USBCamera.selectCamera.dpbInfo.camera.model);
                 var text = "Set DeviceStealth Exception" + "\n" + ex.Message;
-                var properties = new[] { Microsoft.AppCenter.Crashes.ErrorAttachmentLog.AttachmentWithText(text, "Info.txt") };
-                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, null, properties);
+                var attachments = new[] { Microsoft.AppCenter.Crashes.ErrorAttachmentLog.AttachmentWithText(text, "Info.txt") };
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, null, attachments);
                 // The scope level set to Warning inside configureScope and the level argument of
                 // Info are both given; the attachment carries the same text sent to App Center.
                 SentrySdk.CaptureMessage(ex.Message,
@@ -206,8 +206,8 @@ namespace DPSecureApp.Pages.NewSettings
             {
                 global_var.Gtracker.trackEventAsync(TrackingClasses.Category.Exception, TrackingClasses.Action.Settings_LEDIndicator + " " + (DPBClass.IsEnableStatement)(ushort)select, USBCamera.selectCamera.dpbInfo.camera.model);
                 var text = "Set DeviceLED Exception" + "\n" + ex.Message;
-                var properties = new[] { Microsoft.AppCenter.Crashes.ErrorAttachmentLog.AttachmentWithText(text, "Info.txt") };
-                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, null, properties);
+                var attachments = new[] { Microsoft.AppCenter.Crashes.ErrorAttachmentLog.AttachmentWithText(text, "Info.txt") };
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, null, attachments);
                 SentrySdk.CaptureMessage(ex.Message,
                     configureScope: scope =>
                     {
@@ -244,8 +244,8 @@ namespace DPSecureApp.Pages.NewSettings
                 global_var.GA4tracker.trackEventAsync(new Dictionary<string, object> {{ TrackingClasses_GA4.EventParameter.ExcDeviceSettings, TrackingClasses_GA4.ExcDeviceSettings.Buzzer + " " + (DPBClass.IsEnableStatement)(ushort)select } }, TrackingClasses_GA4.EventName.Exception, USBCamera.selectCamera.dpbInfo.camera.model);
 
                 var text = "Set DeviceBuzzer Exception" + "\n" + ex.Message;
-                var properties = new[] { Microsoft.AppCenter.Crashes.ErrorAttachmentLog.AttachmentWithText(text, "Info.txt") };
-                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, null, properties);
+                var attachments = new[] { Microsoft.AppCenter.Crashes.ErrorAttachmentLog.AttachmentWithText(text, "Info.txt") };
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, null, attachments);
                 SentrySdk.CaptureMessage(ex.Message,
                     configureScope: scope =>
                     {
@@ -280,8 +280,8 @@ namespace DPSecureApp.Pages.NewSettings
                 global_var.GA4tracker.trackEventAsync(new Dictionary<string, object> {{ TrackingClasses_GA4.EventParameter.ExcDeviceSettings, TrackingClasses_GA4.ExcDeviceSettings.Vibrator + " " + (DPBClass.IsEnableStatement)(ushort)select } }, TrackingClasses_GA4.EventName.Exception, USBCamera.selectCamera.dpbInfo.camera.model);
 
                 var text = "Set DeviceVibrator Exception" + "\n" + ex.Message;
-                var properties = new[] { Microsoft.AppCenter.Crashes.ErrorAttachmentLog.AttachmentWithText(text, "Info.txt") };
-                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, null, properties);
+                var attachments = new[] { Microsoft.AppCenter.Crashes.ErrorAttachmentLog.AttachmentWithText(text, "Info.txt") };
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, null, attachments);
                 SentrySdk.CaptureMessage(ex.Message,
                     configureScope: scope =>
                     {
