@@ -71,12 +71,12 @@ namespace DPSecureApp.Pages.NewSettings
             // The whole page is disabled when the camera's disk status is false.
             this.IsEnabled = camera.diskStatus;
 
-            DriveProBody.Settings x = camera.settings;
+            DriveProBody.Settings settings = camera.settings;
 
-            VideoStamp.SelectedIndex = x.VIDEOSTAMP;
-            DeviceTimeFormat.SelectedIndex = x.TIMEFORMAT;
-            DeviceDateFormat.SelectedIndex = x.DATEFORMAT;
-            VideoWaterMark.SelectedIndex = x.WATERMARK;
+            VideoStamp.SelectedIndex = settings.VIDEOSTAMP;
+            DeviceTimeFormat.SelectedIndex = settings.TIMEFORMAT;
+            DeviceDateFormat.SelectedIndex = settings.DATEFORMAT;
+            VideoWaterMark.SelectedIndex = settings.WATERMARK;
 
             // A setting value the combo box cannot show leaves SelectedIndex at -1; such a box is
             // then disabled rather than offered with no value.
@@ -85,7 +85,7 @@ namespace DPSecureApp.Pages.NewSettings
             UpdateComboBox(DeviceDateFormat);
             // The watermark row is hidden when the device reports no watermark value (negative) or
             // when a time-lapse interval is active.
-            if (x.WATERMARK < 0 || USBCamera.GetTimeLapseExclusiveIndex(x.TIME_LAPSE) > 0)
+            if (settings.WATERMARK < 0 || USBCamera.GetTimeLapseExclusiveIndex(settings.TIME_LAPSE) > 0)
             {
                 WaterMarkPanel.Visibility = System.Windows.Visibility.Collapsed;
             }
