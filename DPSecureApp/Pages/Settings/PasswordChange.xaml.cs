@@ -172,10 +172,9 @@ namespace DPSecureApp.Pages.Settings
                     {
                         waitDialog.Close();
                         PWDChanged();
-                        // Despite the name, this is the neutral grey also used above; only the
+                        // This is the neutral grey also used above; only the
                         // confirm box is drawn in red.
-                        var color_systemErrorRed = (Color)ColorConverter.ConvertFromString("#FFCCCCCC");
-                        var b = new SolidColorBrush(color_systemErrorRed);
+                        var b = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FFCCCCCC"));
                         OriginPWD.BorderBrush = b;
                         NewPWD.BorderBrush = b;
                         ConfirmPWD.BorderBrush = Brushes.Red;
