@@ -241,8 +241,8 @@ namespace DPSecureApp.BackUpProc
                     // extension filters, so TotalCapacity can exceed the bytes actually copied and
                     // progress may finish below 100. Example: a 900 MB VIDEO folder holding 600 MB
                     // of .MP4 gives 66 at the end.
-                    deviceInfo.TotalCapacity = (long)(Enum.GetValues(typeof(FileType)).Cast<FileType>().
-                        Where(fileType => Directory.Exists(SourceFilePath[fileType])).Sum(fileType => GetFolderSize(SourceFilePath[fileType])));
+                    deviceInfo.TotalCapacity = Enum.GetValues(typeof(FileType)).Cast<FileType>().
+                        Where(fileType => Directory.Exists(SourceFilePath[fileType])).Sum(fileType => GetFolderSize(SourceFilePath[fileType]));
                     global_var.deviceWaitingList.Add(macAddress);//add to waiting list
                     return BackupProcStatus.BackUpProc_Wait;
                 }
