@@ -318,11 +318,9 @@ namespace DPSecureApp.BackUpProc
         /// </summary>
         private static Dictionary<FileType, string[]> InitFileCollection()
         {
-            var collection = Enum.GetValues(typeof(FileType))
+            return Enum.GetValues(typeof(FileType))
                          .Cast<FileType>()
                          .ToDictionary(ft => ft, ft => new string[] { });
-
-            return collection;
         }
     }
 
