@@ -53,7 +53,7 @@ namespace DPSecureApp.Pages.Status
 
                 // Convert.ToUInt32 rounds to the nearest integer and throws OverflowException past
                 // uint.MaxValue, which the catch turns into a false return.
-                recordingTime = (uint)Convert.ToUInt32(freeSpaceMB);  // Total recording time in seconds
+                recordingTime = Convert.ToUInt32(freeSpaceMB);  // Total recording time in seconds
                 return true;
             }
             catch (Exception ex)
