@@ -545,9 +545,7 @@ namespace DPSecureApp
                 // after the await resumes on the UI thread.
                 bool result = await Task<bool>.Factory.StartNew(() =>
                 {
-                    var pawResult = dpbInfo.camera.FormatDisk(null, true);
-                    
-                    return pawResult;
+                    return dpbInfo.camera.FormatDisk(null, true);
                 });
 
                 if (result)
