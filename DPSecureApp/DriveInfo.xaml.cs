@@ -529,14 +529,14 @@ namespace DPSecureApp
                     btn_Cancel.IsEnabled = false;
                     // The label is trimmed before it is stored, so leading and trailing spaces are
                     // never kept.
-                    string Input_Binding_Test = DeviceEnter.DeviceBox.Text.ToString().Trim();
+                    string newLabel = DeviceEnter.DeviceBox.Text.ToString().Trim();
                     // The name is written to the camera and to the UI before the team-sync
                     // settings are applied. If those settings then throw, the rename stays in
                     // effect and the dialog remains open.
-                    dpbInfo.camera.userlabel = Input_Binding_Test;
-                    DeviceLabelName.Text = Input_Binding_Test;
-                    dvcDeviceName = Input_Binding_Test;
-                    oriDvcDeviceName = Input_Binding_Test;
+                    dpbInfo.camera.userlabel = newLabel;
+                    DeviceLabelName.Text = newLabel;
+                    dvcDeviceName = newLabel;
+                    oriDvcDeviceName = newLabel;
 
                     // The marquee need is re-measured here because the new name can be shorter or
                     // longer than the label width.
