@@ -673,9 +673,9 @@ namespace DPSecureApp
             DPBClass.DPBCamera dpb = dpbInfo.camera;
             try
             {
-                // global_var.S limits how many backups copy at once. Release sits in finally so a
+                // global_var.BackupSemaphore limits how many backups copy at once. Release sits in finally so a
                 // throwing backup cannot leak a slot.
-                global_var.S.WaitOne();
+                global_var.BackupSemaphore.WaitOne();
                 dpbInfo.status.BackupLEDStatus = DriveProBody.DPBClass.BackupStatus.DoingBackup;
                 dpb.SetBackupStatus(dpbInfo.status.BackupLEDStatus);
 
@@ -683,7 +683,7 @@ namespace DPSecureApp
             }
             finally
             {
-                global_var.S.Release();
+                global_var.BackupSemaphore.Release();
                 // Waiting in line or an error sets the LED back to Idle. Other results leave the
                 // LED as set by checkBackupStatus.
                 if ((tStatus == BackupThreadPoolStatus.BackupThreadWaitLine) ||

@@ -32,7 +32,7 @@ namespace DPSecureApp
         public static bool AutoBackUp = false;
         public static bool BackupAndFormat = false;
         public static bool DataEncrypt = false;
-        public static Semaphore S = new Semaphore(1, 1);
+        public static Semaphore BackupSemaphore = new Semaphore(1, 1);
         public static List<string> deviceWaitingList = new List<string>();
         private static readonly object waitingListLock = new object();
 

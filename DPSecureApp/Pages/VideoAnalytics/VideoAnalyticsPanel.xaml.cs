@@ -1283,7 +1283,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
             {
                 Mat crop = new Mat(frame, fm_res.Boundary);
                 System.Drawing.Bitmap image = BitmapConverter.ToBitmap(crop);
-                BitmapSource imageSource = ConvertMatToBitmapSource(image);
+                BitmapSource imageSource = ConvertBitmapToBitmapSource(image);
                 crop.Dispose();
                 imageSource.Freeze();
                 ExtractFrameInfo<T> imageData = new ExtractFrameInfo<T>()
@@ -2154,7 +2154,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
                     Cv2.Rectangle(frame, currentFaceInfo.Result.Boundary, OpenCvSharp.Scalar.Aqua, 2);
 
                     System.Drawing.Bitmap bitmap = BitmapConverter.ToBitmap(frame);
-                    BitmapSource bitmapSource = ConvertMatToBitmapSource(bitmap);
+                    BitmapSource bitmapSource = ConvertBitmapToBitmapSource(bitmap);
                     bitmap.Dispose();
 
                     ImageBox.Source = bitmapSource;
@@ -2193,7 +2193,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
                     Cv2.Rectangle(frame, currentPlateInfo.Result.Boundary, OpenCvSharp.Scalar.Aqua, 2);
 
                     System.Drawing.Bitmap bitmap = BitmapConverter.ToBitmap(frame);
-                    BitmapSource bitmapSource = ConvertMatToBitmapSource(bitmap);
+                    BitmapSource bitmapSource = ConvertBitmapToBitmapSource(bitmap);
                     bitmap.Dispose();
                     ImageBox.Source = bitmapSource;
                     currentPlateInfo.OriginImage = BitmapConverter.ToBitmap(frame);
@@ -2227,7 +2227,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
                         timeStampText = currentPlateInfo.TimeText;
                     }
 
-                    BitmapSource bitmapSource = ConvertMatToBitmapSource(displayedFrame);
+                    BitmapSource bitmapSource = ConvertBitmapToBitmapSource(displayedFrame);
                     ImageBox.Source = bitmapSource;
                     this.SetVideoPosByTimeText(timeStampText);
                     if (vlcPlayer.MediaPlayer.State == VLCState.Playing)
@@ -2241,7 +2241,7 @@ namespace DPSecureApp.Pages.VideoAnalytics
             }
         }
 
-        private BitmapSource ConvertMatToBitmapSource(System.Drawing.Bitmap bitmatImg)
+        private BitmapSource ConvertBitmapToBitmapSource(System.Drawing.Bitmap bitmatImg)
         {
             IntPtr hBitmap = bitmatImg.GetHbitmap();
             BitmapSource bitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight(bitmatImg.Width, bitmatImg.Height));
